@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class StormBase : MonoBehaviour
+{
+
+    [HideInInspector]
+    public bool m_BeCatched;
+
+    private void OnTriggerEnter2D(Collider2D context)
+    {
+        if (context.name.Equals("RotatePoint"))
+        {   
+            m_BeCatched = true;
+        }
+    }
+}
