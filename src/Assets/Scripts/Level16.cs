@@ -298,6 +298,7 @@ public class Level16 : LevelBase
                     Success();
                 });
             });
+            return;
         }
         else if (m_WindowBag.IsSelect("L16GoodFood"))
         {

@@ -153,7 +153,7 @@ public class LevelBase : GameBase
         });
     }
 
-    public virtual void Failed(int type, Action callback = null)
+    public virtual void Failed(int type = 0, Action callback = null)
     {
         UIRoot.Instance.CaptureShare(() =>
         {

@@ -26,6 +26,8 @@ public class AppConst : MonoBehaviour
     public static readonly string KeyAppraise = "Appraise";
     //提示广告
     public static readonly string KeyWatchedAD = "WatchedAD";
+    //看广告次数
+    public static readonly string KeyWatchAdCount = "WatchAdCount";
     //去广告
     public static readonly string KeyRemoveAD = "RemoveAD";
     //查答案

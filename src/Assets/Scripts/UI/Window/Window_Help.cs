@@ -87,7 +87,7 @@ public class Window_Help : WindowBase
                 GameDataManager.SetSerializeData(AppConst.GameGlobalFile, AppConst.KeyWatchAdCount, count.ToString());
                 if (count >= 3)
                 {
-                    WindowManager.Instance.OpenWindow<Window_CW>(WindowName.Window_CW).ShowAppraise(HintCallback);
+                    WindowManager.Instance.OpenWindow<Window_CW>(WindowName.Window_CW).ShowAppraise(string.Empty, HintCallback);
                 }
                 else
                 {
@@ -97,7 +97,7 @@ public class Window_Help : WindowBase
         }
         else
         {
-            WindowManager.Instance.OpenWindow<Window_CW>(WindowName.Window_CW).ShowWatchAd(HintCallback);
+            WindowManager.Instance.OpenWindow<Window_CW>(WindowName.Window_CW).ShowWatchAD(string.Empty, HintCallback);
         }
     }
 
@@ -125,7 +125,7 @@ public class Window_Help : WindowBase
                 GameDataManager.SetSerializeData(AppConst.GameGlobalFile, AppConst.KeyWatchAdCount, count.ToString());
                 if (count >= 3)
                 {
-                    WindowManager.Instance.OpenWindow<Window_CW>(WindowName.Window_CW).ShowAppraise(AnswerCallback);
+                    WindowManager.Instance.OpenWindow<Window_CW>(WindowName.Window_CW).ShowAppraise(string.Empty, AnswerCallback);
                 }
                 else
                 {
@@ -135,7 +135,7 @@ public class Window_Help : WindowBase
         }
         else
         {
-            WindowManager.Instance.OpenWindow<Window_CW>(WindowName.Window_CW).ShowWatchAd(AnswerCallback);
+            WindowManager.Instance.OpenWindow<Window_CW>(WindowName.Window_CW).ShowWatchAD(string.Empty, AnswerCallback);
         }
     }
 }

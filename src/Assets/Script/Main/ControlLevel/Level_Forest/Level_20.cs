@@ -1,5 +1,4 @@
 using DG.Tweening;
-using UGUIExtension;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,0 +1,41 @@
+// The one table of what the blank placeholder prefabs (Placeholders.cs) can't guess: array lengths, child
+// counts, numbers and colours the scripts read, which script a prefab of another name carries, and what
+// LoadAllAssets of a bundle holds. Only what the scripts read; nothing here is drawn.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    internal static class PrefabTable
+    {
+        internal static readonly Dictionary<string, string> Bundles = new Dictionary<string, string>
+        {
+            ["clound"] = "Clound1",
+            ["sketch"] = "Sketch1",
+            ["house"] = "House1",
+        };
+
+        internal static readonly Dictionary<string, string> Prefabs = new Dictionary<string, string>
+        {
+            ["Clound1"] = "",
+            ["Sketch1"] = "",
+            ["House1"] = "",
+            ["Ground"] = "",
+            ["UIRoot"] = "+CanvasScaler CanvasScaler.referenceResolution=1334,750 m_FullScreenTrans#1 m_FullScreenScaleTrans#1 m_WindowPanels#3 m_LevelPanel#1 m_ClickEffect#:Image",
+            ["CHMain"] = "m_WheelTrans#2",
+            ["Ambulance"] = ":CarBase m_Lights#2 m_WheelTrans#2 m_WheelEffect#2",
+            ["Police"] = ":CarBase m_Lights#2 m_WheelTrans#2 m_WheelEffect#2",
+            ["Window_Start"] = "+HorizontalLayoutGroup m_AndroidHideGos#3 m_MidButtons#3:Image m_DownButtons#4 m_AchieveShiny#3",
+            ["Window_Bag"] = "m_BagItemPrefab=@BagItem",
+            ["BagItem"] = "",
+            ["Window_Result"] = "m_Depth=1 m_Success1#2 m_Failed1#6 m_Failed2#3 m_Failed3#3 m_SpecialAD#2 m_SuccessFailedGo#2 m_SuccessGo#1 m_FailedGo#3",
+            ["Window_Pause"] = "m_Depth=2 m_CH#6",
+            ["Window_Hint"] = "m_Depth=1 m_NextPrevs#2",
+            ["Window_CW"] = "m_Depth=2",
+            ["Window_Setting"] = "m_Depth=1 m_GameShowGo#2 m_SignClose#3",
+            ["Window_Achieve"] = "m_Depth=1",
+            ["Window_Store"] = "m_Depth=1 m_PriceTexts#2",
+            ["Window_Tip"] = "m_Depth=2",
+            ["Window_Help"] = "m_Depth=1",
+        };
+    }
+}
