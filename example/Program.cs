@@ -46,7 +46,7 @@ public static class Program
             }
             catch (Exception e)
             {
-                Console.WriteLine("  error: " + (e is TargetInvocationException ? e.InnerException : e).Message);
+                Console.WriteLine("  error: " + (e is TargetInvocationException ? e.InnerException : e).ToString());
             }
             Host.Frame(FrameTime);
             printed = Print(printed);

@@ -43,3 +43,46 @@ public static class TestGame
 
     public static T Window<T>(WindowName name) where T : WindowBase => WindowManager.Instance.GetWindow<T>(name);
 }
+
+public static class Play
+{
+    /// <summary>Boots the game and opens the level (0-based) from the start window, as the player would.</summary>
+    public static LevelBase Level(int index)
+    {
+        TestGame.Boot();
+        var start = TestGame.Window<Window_Start>(WindowName.Window_Start);
+        start.Btn_NextPre(index);
+        start.Btn_Start();
+        return LevelManager.Instance.m_LevelNow;
+    }
+
+    /// <summary>Runs frames until the condition holds; false when it doesn't within the time.</summary>
+    public static bool Until(System.Func<bool> condition, float seconds = 60, float step = 1f / 30)
+    {
+        for (float t = 0; t < seconds; t += step)
+        {
+            if (condition()) return true;
+            Host.Frame(step);
+        }
+        return condition();
+    }
+
+    /// <summary>Gets the item into the bag and taps it, as the player selects it.</summary>
+    public static void Select(string item)
+    {
+        var bag = TestGame.Window<Window_Bag>(WindowName.Window_Bag);
+        var bagItem = bag.HasItem(item) ? bag.m_BusyItems.Find(b => b.m_Info.m_ItemName == item) : bag.GetItem(item);
+        Host.Click(bagItem.gameObject);
+    }
+
+    /// <summary>Sends a handler to the level as an OperationGetSet tap does: "Name_Parameter".</summary>
+    public static void Operation(string name, string parameter = "") =>
+        LevelManager.Instance.m_LevelNow.SendMessage("Operation", name + "_" + parameter, SendMessageOptions.DontRequireReceiver);
+
+    public static Window_Result Result => TestGame.Window<Window_Result>(WindowName.Window_Result);
+    public static bool Ended => Result != null && Result.gameObject.activeInHierarchy;
+    public static bool Won => Ended && Result.m_SuccessFailedGo[0].activeSelf;
+    /// <summary>The failure type shown, or -1.</summary>
+    public static int FailedType => Ended ? System.Array.FindIndex(Result.m_FailedGo, g => g.activeSelf) : -1;
+    public static bool Arrived(int stop) => LevelManager.Instance.m_LevelNow.m_StopPosX[stop] == float.MinValue;
+}

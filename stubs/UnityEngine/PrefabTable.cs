@@ -27,7 +27,7 @@ namespace UnityEngine
             ["Window_Start"] = "+HorizontalLayoutGroup m_AndroidHideGos#3 m_MidButtons#3:Image m_DownButtons#4 m_AchieveShiny#3",
             ["Window_Bag"] = "m_BagItemPrefab=@BagItem",
             ["BagItem"] = "",
-            ["Window_Result"] = "m_Depth=1 m_Success1#2 m_Failed1#6 m_Failed2#3 m_Failed3#3 m_SpecialAD#2 m_SuccessFailedGo#2 m_SuccessGo#1 m_FailedGo#3",
+            ["Window_Result"] = "m_Depth=1 m_Success1#2 m_Failed1#6 m_Failed2#3 m_Failed3#3 m_SpecialAD#2 m_SuccessFailedGo#2 m_SuccessGo#1 m_FailedGo#3 m_SuccessGo.0.active=false m_FailedGo.0.active=false m_FailedGo.1.active=false m_FailedGo.2.active=false",
             ["Window_Pause"] = "m_Depth=2 m_CH#6",
             ["Window_Hint"] = "m_Depth=1 m_NextPrevs#2",
             ["Window_CW"] = "m_Depth=2",
@@ -36,6 +36,9 @@ namespace UnityEngine
             ["Window_Store"] = "m_Depth=1 m_PriceTexts#2",
             ["Window_Tip"] = "m_Depth=2",
             ["Window_Help"] = "m_Depth=1",
+
+            // the levels: m_StepMax, one stop per ArrivePos index, the rider and one ground child, arrays
+            ["Level1"] = "m_StepMax=4 m_StopPosX=-200,-700,-1200 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_Guide1#3 m_Guide2#3 m_Guide3#2 m_Gate.color=clear",
         };
     }
 }
