@@ -34,6 +34,8 @@ namespace UnityEngine
             s_Behaviours.Clear();
             s_ToDestroy.Clear();
             s_Later.Clear();
+            s_Colliders.Clear();
+            s_Touching.Clear();
             Records.Clear();
             Logs.Clear();
             GuiLabels.Clear();
@@ -70,6 +72,7 @@ namespace UnityEngine
                 later.Item2();
             }
             DG.Tweening.DOTween.Tick(Time.deltaTime, Time.unscaledDeltaTime);
+            Triggers();
             GuiLabels.Clear();
             foreach (var b in s_Behaviours.ToArray()) if (Runs(b)) Call(b, "OnGUI");
             while (s_ToDestroy.Count > 0)
@@ -122,6 +125,29 @@ namespace UnityEngine
         {
             var col = other.GetComponent<Collider2D>() ?? other.AddComponent<Collider2D>();
             foreach (var b in target.GetComponents<MonoBehaviour>()) if (Runs(b)) Call(b, "OnTriggerEnter2D", col);
+        }
+
+        // 2D triggers: when two colliders' rectangles come to overlap, the behaviours on each get OnTriggerEnter2D
+        internal static readonly List<Collider2D> s_Colliders = new List<Collider2D>();
+        static readonly HashSet<(Collider2D, Collider2D)> s_Touching = new HashSet<(Collider2D, Collider2D)>();
+        static void Triggers()
+        {
+            s_Colliders.RemoveAll(c => c.m_Destroyed);
+            var live = s_Colliders.Where(c => c.isActiveAndEnabled).ToList();
+            foreach (var a in live)
+                foreach (var b in live)
+                {
+                    if (a == b) continue;
+                    if (!Overlap(a.transform, b.transform)) { s_Touching.Remove((a, b)); continue; }
+                    if (!s_Touching.Add((a, b))) continue;
+                    foreach (var m in a.GetComponents<MonoBehaviour>()) if (Runs(m)) Call(m, "OnTriggerEnter2D", b);
+                }
+        }
+        static bool Overlap(RectTransform a, RectTransform b)
+        {
+            Vector3 pa = a.position, pb = b.position, sa = a.lossyScale, sb = b.lossyScale;
+            return Math.Abs(pa.x - pb.x) * 2 < Math.Abs(a.sizeDelta.x * sa.x) + Math.Abs(b.sizeDelta.x * sb.x)
+                && Math.Abs(pa.y - pb.y) * 2 < Math.Abs(a.sizeDelta.y * sa.y) + Math.Abs(b.sizeDelta.y * sb.y);
         }
 
         /// <summary>The active game objects in the scene, parents before children.</summary>

@@ -223,5 +223,8 @@ namespace UnityEngine
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
     }
-    public class Collider2D : Behaviour { }
+    public class Collider2D : Behaviour
+    {
+        public Collider2D() { Host.s_Colliders.Add(this); }
+    }
 }
