@@ -39,6 +39,44 @@ namespace UnityEngine
 
             // the levels: m_StepMax, one stop per ArrivePos index, the rider and one ground child, arrays
             ["Level1"] = "m_StepMax=4 m_StopPosX=-200,-700,-1200 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_Guide1#3 m_Guide2#3 m_Guide3#2 m_Gate.color=clear",
+
+            // levels 2-7
+            ["Level2"] = "",
+            ["Level3"] = "",
+            ["Level4"] = "",
+            ["Level5"] = "",
+            ["Level6"] = "",
+            ["Level7"] = "",
+
+            // levels 8-13 and their bag pops
+            ["Level8"] = "",
+            ["Level9"] = "",
+            ["Level10"] = "",
+            ["Level11"] = "",
+            ["Level12"] = "",
+            ["Level13"] = "",
+            ["L12Note"] = "",
+            ["L13Note"] = "",
+
+            // levels 14-19 and their bag pops
+            ["Level14"] = "",
+            ["Level15"] = "",
+            ["Level16"] = "",
+            ["Level17"] = "",
+            ["Level18"] = "",
+            ["Level19"] = "",
+            ["L15Note"] = "",
+            ["L16Note"] = "",
+            ["L19Mobile"] = "",
+
+            // levels 20-26
+            ["Level20"] = "",
+            ["Level21"] = "",
+            ["Level22"] = "",
+            ["Level23"] = "",
+            ["Level24"] = "",
+            ["Level25"] = "",
+            ["Level26"] = "",
         };
     }
 }

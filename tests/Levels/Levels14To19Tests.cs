@@ -1,0 +1,6 @@
+using UnityEngine;
+using Xunit;
+
+public class Levels14To19Tests
+{
+}
