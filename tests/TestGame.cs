@@ -1,7 +1,6 @@
 // The tests' helper: starts the game afresh the way the start (example/) does, as a restart would:
 // it resets the Unity stand-in's world, clears the game's statics, and boots one GameManager object.
 using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -30,15 +29,19 @@ public static class TestGame
         return game;
     }
 
+    static System.Collections.Generic.Dictionary<FieldInfo, object> s_Initial;
+
+    // every static back to its start, as a new process would have it: fields to their first values, caches emptied
     public static void ClearStatics()
     {
-        foreach (var type in typeof(GameManager).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
-            foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-            {
-                if (f.IsLiteral) continue;
-                if (!f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-                else if (f.GetValue(null) is IDictionary d) d.Clear();
-            }
+        var fields = typeof(GameManager).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition)
+            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)).Where(f => !f.IsLiteral);
+        s_Initial ??= fields.Where(f => !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));
+        foreach (var f in fields)
+        {
+            if (!f.IsInitOnly) f.SetValue(null, s_Initial[f]);
+            else if (f.GetValue(null) is System.Collections.IDictionary d) d.Clear();
+        }
     }
 
     public static T Window<T>(WindowName name) where T : WindowBase => WindowManager.Instance.GetWindow<T>(name);
