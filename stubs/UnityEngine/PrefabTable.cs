@@ -41,12 +41,12 @@ namespace UnityEngine
             ["Level1"] = "m_StepMax=4 m_StopPosX=-200,-700,-1200 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_Guide1#3 m_Guide2#3 m_Guide3#2 m_Gate.color=clear",
 
             // levels 2-7
-            ["Level2"] = "",
-            ["Level3"] = "",
-            ["Level4"] = "",
-            ["Level5"] = "",
-            ["Level6"] = "",
-            ["Level7"] = "",
+            ["Level2"] = "m_StepMax=3 m_StopPosX=-200,-700,-1200,-1700 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_StaffLaugh/3",
+            ["Level3"] = "m_StepMax=4 m_StopPosX=-200,-700,-1200,-1700 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_Booms/6 m_FellDownTreeWood#:Image m_FellDownTreeLeave#:Image",
+            ["Level4"] = "m_StepMax=6 m_StopPosX=-200,-700,-1200 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_Sun/3 m_Dog/6 m_ChMainBeBitten/2",
+            ["Level5"] = "m_StepMax=1 m_StopPosX=-200,-700 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_Door/4",
+            ["Level6"] = "m_StepMax=6 m_StopPosX=-200,-700,-1200 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_Pops#1:Pop6Poster m_Pops.0.m_LnaguageTexts#2 m_Pops.0.m_LanguageTextID=Poster0,Poster1 m_Gate.color=clear m_Bubber/1",
+            ["Level7"] = "m_StepMax=7 m_StopPosX=-200,-700,-1200,-1700,-2200 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_ChMainBoatState#4 m_CarShadow.color=clear m_TakeoutFood.color=clear",
 
             // levels 8-13 and their bag pops
             ["Level8"] = "",

@@ -25,4 +25,159 @@ public class Levels1To7Tests
         Assert.True(Play.Until(() => Play.Ended));
         Assert.True(Play.FailedType == 1, "won " + Play.Won + " type " + Play.FailedType + " time " + Time.time + " logs " + string.Join(";", Host.Logs));
     }
+
+    static bool Stopped => TestGame.Window<Window_Start>(WindowName.Window_Start).m_StopMove;
+    static string State() => "won " + Play.Won + " type " + Play.FailedType + " time " + Time.time + " logs " + string.Join(";", Host.Logs);
+
+    [Fact]
+    public void Level2_BellScaresThePigeonsAndTheCardOpensTheDoor()
+    {
+        Play.Level(1);
+        Assert.True(Play.Until(() => Play.Arrived(0)));
+        Play.Operation("ClickL2Bell");
+        Assert.True(Play.Until(() => Play.Arrived(2)));
+        Assert.True(Play.Until(() => Stopped));
+        Play.Operation("GetL2Card");
+        Play.Select("L2Card");
+        Play.Operation("ClickL2LockDoor");
+        Assert.True(Play.Until(() => Play.Ended));
+        Assert.True(Play.Won, State());
+    }
+
+    [Fact]
+    public void Level2_DrivingOverThePigeonsBringsThePolice()
+    {
+        Play.Level(1);
+        Assert.True(Play.Until(() => Play.Arrived(0)));
+        Play.Operation("SetL2Gugugu");
+        Assert.True(Play.Until(() => Play.Ended));
+        Assert.True(Play.FailedType == 2, State());
+    }
+
+    [Fact]
+    public void Level3_CraneLiftsTheTreeAndTheBellIsAnswered()
+    {
+        Play.Level(2);
+        Assert.True(Play.Until(() => Play.Arrived(1)));
+        Play.Operation("SetL3Crane");
+        Assert.True(Play.Until(() => Play.Arrived(2)));
+        Assert.True(Play.Until(() => Stopped));
+        Play.Operation("ClickL3Btn");
+        Assert.True(Play.Until(() => Play.Ended));
+        Assert.True(Play.Won, State());
+    }
+
+    [Fact]
+    public void Level3_DrivingOnIntoTheFallenTreeCrashes()
+    {
+        Play.Level(2);
+        Assert.True(Play.Until(() => Play.Arrived(1)));
+        Play.Operation("SetL3FellDownTree");
+        Assert.True(Play.Until(() => Play.Ended));
+        Assert.True(Play.FailedType == 1, State());
+    }
+
+    [Fact]
+    public void Level4_BowlThenBoneKeepTheDogBusyAndTheDoorOpens()
+    {
+        Play.Level(3);
+        Assert.True(Play.Until(() => Play.Arrived(1)));
+        Play.Select("L4DogBowl");
+        Play.Operation("SetL4Door");
+        Play.Select("L4Bone");
+        Play.Operation("SetL4Door");
+        Play.Operation("SetL4Door");
+        Assert.True(Play.Until(() => Play.Ended));
+        Assert.True(Play.Won, State());
+    }
+
+    [Fact]
+    public void Level4_BoneWithoutTheBowlAndTheDogBites()
+    {
+        Play.Level(3);
+        Assert.True(Play.Until(() => Play.Arrived(1)));
+        Play.Select("L4Bone");
+        Play.Operation("SetL4Door");
+        Play.Operation("SetL4Door");
+        Assert.True(Play.Until(() => Play.Ended));
+        Assert.True(Play.FailedType == 1, State());
+    }
+
+    [Fact]
+    public void Level5_BalloonCheersTheChildThenTheLiftTakesTheRiderUp()
+    {
+        var level = Play.Level(4);
+        Assert.True(Play.Until(() => Play.Arrived(0)));
+        Play.Operation("SetL5ChildCry");
+        Assert.True(Play.Until(() => ((Level5)level).m_UnclePraise.color == Color.white));
+        Play.Operation("GetL5BoltDriver");
+        Assert.True(Play.Until(() => Stopped));
+        Play.Operation("GetL5Inside");
+        Assert.True(Play.Until(() => Play.Ended));
+        Assert.True(Play.Won, State());
+    }
+
+    [Fact]
+    public void Level5_TakingTheScrewdriverWhileTheChildCriesGetsTheRiderCaught()
+    {
+        Play.Level(4);
+        Assert.True(Play.Until(() => Play.Arrived(0)));
+        Play.Operation("GetL5BoltDriver");
+        Assert.True(Play.Until(() => Play.Ended));
+        Assert.True(Play.FailedType == 2, State());
+    }
+
+    [Fact]
+    public void Level6_GateOverTheHoleAndPaperForTheHand()
+    {
+        Play.Level(5);
+        Assert.True(Play.Until(() => Play.Arrived(0)));
+        Play.Select("L6Gate");
+        Play.Operation("SetL6Hole");
+        Assert.True(Play.Until(() => Play.Arrived(1)));
+        Assert.True(Play.Until(() => Stopped));
+        Play.Select("L6Paper");
+        Play.Operation("SetL6Hand");
+        Assert.True(Play.Until(() => Play.Ended));
+        Assert.True(Play.Won, State());
+    }
+
+    [Fact]
+    public void Level6_SandpaperForTheHandBringsThePolice()
+    {
+        Play.Level(5);
+        Assert.True(Play.Until(() => Play.Arrived(0)));
+        Play.Select("L6Gate");
+        Play.Operation("SetL6Hole");
+        Assert.True(Play.Until(() => Play.Arrived(1)));
+        Assert.True(Play.Until(() => Stopped));
+        Play.Select("L6SandPaper");
+        Play.Operation("SetL6Hand");
+        Assert.True(Play.Until(() => Play.Ended));
+        Assert.True(Play.FailedType == 2, State());
+    }
+
+    [Fact]
+    public void Level7_BambooFoamAndClothMakeARaftToTheGirl()
+    {
+        Play.Level(6);
+        Assert.True(Play.Until(() => Play.Arrived(0)));
+        foreach (var item in new[] { "L7Bamboo", "L7Foam", "L7Cloth" })
+        {
+            Play.Select(item);
+            Play.Operation("SetChMain");
+        }
+        Assert.True(Play.Until(() => Play.Ended));
+        Assert.True(Play.Won, State());
+    }
+
+    [Fact]
+    public void Level7_TakingTheUnclesBoatGetsTheRiderCaught()
+    {
+        Play.Level(6);
+        Assert.True(Play.Until(() => Play.Arrived(0)));
+        Play.Operation("Boat");
+        Assert.True(Play.Until(() => Play.Ended));
+        Assert.True(Play.FailedType == 2, State());
+    }
 }
