@@ -56,7 +56,7 @@ public class StartTests
         Assert.False(Start.m_HelpImage.enabled);
         Start.Btn_Start();
         Assert.Contains("url " + AppConst.MoreGameUrl, Host.Records);
-        Assert.Null(LevelManager.Instance.m_LevelNow);
+        Assert.True(LevelManager.Instance.m_LevelNow == null);
     }
 
     [Fact]
