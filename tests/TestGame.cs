@@ -10,11 +10,12 @@ public static class TestGame
 {
     public static string SaveDir;
 
-    /// <summary>Boots the game; keepSave keeps the save file of the previous boot, as a restart does.</summary>
-    public static GameManager Boot(bool keepSave = false, SystemLanguage language = SystemLanguage.English)
+    /// <summary>Boots the game (setUp sets the stand-ins first); keepSave keeps the save file of the previous boot, as a restart does.</summary>
+    public static GameManager Boot(bool keepSave = false, SystemLanguage language = SystemLanguage.English, Action setUp = null)
     {
         Host.Reset();
         ClearStatics();
+        setUp?.Invoke();
         if (!keepSave || SaveDir == null)
         {
             SaveDir = Path.Combine(Path.GetTempPath(), "dontlate-test-" + Guid.NewGuid().ToString("N"));
