@@ -153,6 +153,7 @@ namespace DG.Tweening
         // kills the target's top-level tweens; complete: each first goes to its end and calls its OnComplete
         public static void DOKill(this Component target, bool complete = false)
         {
+            if (ReferenceEquals(target, null)) return;
             foreach (var t in DOTween.s_Tweens.ToArray())
                 if (ReferenceEquals(t.m_Target, target)) t.DoKill(complete);
         }
