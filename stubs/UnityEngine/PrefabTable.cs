@@ -49,14 +49,15 @@ namespace UnityEngine
             ["Level7"] = "",
 
             // levels 8-13 and their bag pops
-            ["Level8"] = "",
-            ["Level9"] = "",
-            ["Level10"] = "",
-            ["Level11"] = "",
-            ["Level12"] = "",
-            ["Level13"] = "",
-            ["L12Note"] = "",
-            ["L13Note"] = "",
+            ["Level8"] = "m_StepMax=5 m_StopPosX=-200 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_Staff/3 m_ChGirl/2 m_ChSendFood/9 m_Helmet/2 m_Flag#:Image m_BoxGate#:Image m_Single2#:Image",
+            ["Level9"] = "m_StepMax=1 m_StopPosX=-200,-700,-1200,-1700,-2200,-2700,-3200 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_Single#:Image m_Single/3 m_ChMainFace#:Image m_ChMainFace/3 m_FaceChangeMan/6 m_BoomEffect#:Image",
+            ["Level10"] = "m_StepMax=9 m_StopPosX=-200,-700,-1200 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_Dog/10 m_ShakingSnow#:Image",
+            ["Level11"] = "m_StepMax=4 m_StopPosX=-200,-700,-1200 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_Pops#2 m_StormSpeed=2 m_StormSpownSpeed=3 m_ChickenNum=5 m_CurChickenNumText.text=0 m_Storm#:StormBase m_Storm+Collider2D m_Storm+Image m_StormStopPosi.anchoredPosition=-1000,0 m_RotatePoint+Collider2D m_RotatePoint.name=RotatePoint m_RotatePoint.anchoredPosition=-500,-79 m_Shadow#:Image",
+            ["Level12"] = "m_StepMax=8 m_StopPosX=-200,-700,-1200 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_Bubber/1 m_Blood#:Image",
+            ["Level13"] = "m_StepMax=6 m_StopPosX=-200,-700,-1200 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_Pops#1 m_Door/4 m_HouseWithVampire/4 m_Caterpillar/1 m_MessageBox/1:Text m_Light#:Image m_ChMainBloodBox.maxValue=4 m_CaterpillarBloodBox.maxValue=4",
+            ["L12Note"] = ":Note m_LnaguageTexts#2 m_LanguageTextID=Note0,Note1",
+            ["L13Note"] = ":Note m_LnaguageTexts#2 m_LanguageTextID=Note0,Note1",
+            ["Chicken"] = ":ChickenBase active=false m_ChickenSpeed=3 m_Chicken#:PlayFrameBySprites",
 
             // levels 14-19 and their bag pops
             ["Level14"] = "",
