@@ -59,15 +59,15 @@ namespace UnityEngine
             ["L13Note"] = "",
 
             // levels 14-19 and their bag pops
-            ["Level14"] = "",
-            ["Level15"] = "",
-            ["Level16"] = "",
-            ["Level17"] = "",
-            ["Level18"] = "",
-            ["Level19"] = "",
-            ["L15Note"] = "",
-            ["L16Note"] = "",
-            ["L19Mobile"] = "",
+            ["Level14"] = "m_StepMax=7 m_StopPosX=-200,-700,-1200,-1700 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_Character/9",
+            ["Level15"] = "m_StepMax=9 m_StopPosX=-200,-700 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_Staffs/4 m_VampireAngry/3 m_VampireBeCatched/11:PlayFrameBySprites m_ZUncleWithZombies/3",
+            ["Level16"] = "m_StepMax=5 m_StopPosX=-200,-700,-1200 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_Pops#1:PopBase m_Gril/5 m_LightEffect#:Image",
+            ["Level17"] = "m_StepMax=2 m_StopPosX=-200,-700 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_Pops#2:PopBase m_StairBottons#2 m_StairTops#1 m_StairTops.0.name=StopPosi",
+            ["Level18"] = "m_StepMax=5 m_StopPosX=-200,-700 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_Door/5 m_Lock/2 m_BoxGate#:Image m_BoomEffect#:Image m_QieManRunAway#:Image m_WheelLock.color=clear",
+            ["Level19"] = "m_StepMax=3 m_StopPosX=-200,-700,-1200 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_Pops#3:PopBase m_PointsOnMap#15 m_Lights#2 m_WheelTrans#2 m_WheelEffect#2",
+            ["L15Note"] = ":Note m_LnaguageTexts#2 m_LanguageTextID=Note0,Note1",
+            ["L16Note"] = ":Note m_LnaguageTexts#2 m_LanguageTextID=Note0,Note1",
+            ["L19Mobile"] = "m_ReportCall.color=clear",
 
             // levels 20-26
             ["Level20"] = "",
