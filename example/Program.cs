@@ -116,8 +116,12 @@ public static class Program
         var scene = Host.Scene().ToList();
         var windows = scene.Select(g => g.GetComponent<GameBase>()).Where(b => b != null).Select(b => b.GetType().Name);
         Console.WriteLine("  open: " + string.Join(", ", windows));
-        var texts = scene.SelectMany(g => g.GetComponents<Text>()).Where(t => t.enabled && t.color.a > 0 && !string.IsNullOrEmpty(t.text))
-            .Select(t => t.text).Distinct();
+        // letters laid out one Text each (the result captions) read as one text; letters still waiting above
+        // the screen for their animation are not seen
+        var texts = scene.SelectMany(g => g.GetComponents<Text>())
+            .Where(t => t.enabled && t.color.a > 0 && !string.IsNullOrEmpty(t.text) && t.rectTransform.anchoredPosition.y < 500)
+            .GroupBy(t => t.text.Length == 1 ? (object)t.transform.parent : t)
+            .Select(g => string.Concat(g.Select(t => t.text))).Distinct();
         Console.WriteLine("  texts: " + string.Join(" | ", texts));
         var records = Host.Records.Skip(printed).ToList();
         if (records.Count > 0) Console.WriteLine("  device: " + string.Join(", ", records));
