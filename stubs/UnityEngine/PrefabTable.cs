@@ -70,13 +70,13 @@ namespace UnityEngine
             ["L19Mobile"] = "",
 
             // levels 20-26
-            ["Level20"] = "",
-            ["Level21"] = "",
-            ["Level22"] = "",
-            ["Level23"] = "",
-            ["Level24"] = "",
-            ["Level25"] = "",
-            ["Level26"] = "",
+            ["Level20"] = "m_StepMax=4 m_StopPosX=-200,-700,-1200,-1700,-2200 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_Door/4 m_Boom+Image m_BoomEffect+Image m_Staff#2 m_Thief#2 m_KumaBoy#2 m_StoreStaff#2",
+            ["Level21"] = "m_StepMax=4 m_StopPosX=-200,-700,-1200,-1700 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_MaxClickTimes=5 m_NewTonHead/5 m_Door/4 m_Characters#7 m_ElectricImg#2 m_GoldenApples#2",
+            ["Level22"] = "m_StepMax=8 m_StopPosX=-200,-700,-1200,-1700,-2200 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_PageDad/10 m_CaneVine/9 m_RoadBlocks#2 m_MagnetSingle+Image m_HitBoomEffect+Image",
+            ["Level23"] = "m_StepMax=6 m_StopPosX=-200,-700,-1200,-1700,-2200,-2700 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_Gold#3 m_Hole#2 m_Mole#2:Image m_Staffs#3 m_SaiMans#2 m_Gangsters#3 m_BeChMainBites#2 m_MountTai/2",
+            ["Level24"] = "m_StepMax=1 m_StopPosX=-200,-700,-1200,-1700,-2200 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 Staffs#2 m_LoveLove/1 m_RainCloud/1 m_LuckyCharm+Image",
+            ["Level25"] = "m_StepMax=1 m_StopPosX=-200 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_Mans#4 m_Pops#1",
+            ["Level26"] = "m_StepMax=1 m_StopPosX=-200,-700,-1200,-1700,-2200,-2700,-3200,-3700,-4200,-4700,-5200 m_LevelTime=60 m_CHMain.m_WheelTrans#2 m_GroundRoot/1 m_Pops#2 m_Grils#2 m_Signs#2 m_Texts#4 m_Cars#2 m_StaffB#2 m_Sun/2 m_Store/3 m_SpownNum=1 m_StormSpeed=2 m_StormSpownSpeed=3 m_Storm#:StormBase m_Storm+Collider2D m_RotatePoint+Collider2D m_RotatePoint.name=RotatePoint m_RotatePoint.anchoredPosition=600,-79 m_StormStopPosi.anchoredPosition=600,-79 m_Chicken#:PlayFrameBySprites m_FlySword+Image m_Shadow+Image m_SnowClound+Image",
         };
     }
 }
