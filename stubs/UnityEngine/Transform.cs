@@ -46,6 +46,8 @@ namespace UnityEngine
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform parent, bool worldPositionStays)
         {
+            // an object can't go under its own child
+            for (var q = parent; q != null; q = q.m_Parent) if (q == this) return;
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;
             var wasActive = gameObject.activeInHierarchy;
