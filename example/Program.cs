@@ -46,7 +46,7 @@ public static class Program
             }
             catch (Exception e)
             {
-                Console.WriteLine("  error: " + (e is TargetInvocationException ? e.InnerException : e).ToString());
+                Console.WriteLine("  error: " + (e is TargetInvocationException ? e.InnerException : e).Message);
             }
             Host.Frame(FrameTime);
             printed = Print(printed);

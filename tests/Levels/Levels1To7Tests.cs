@@ -180,4 +180,35 @@ public class Levels1To7Tests
         Assert.True(Play.Until(() => Play.Ended));
         Assert.True(Play.FailedType == 2, State());
     }
+
+    [Fact]
+    public void Level1_TheRiderSpeedsUpThenDrivesAndSlidingTurnsHim()
+    {
+        var level = Play.Level(0);
+        var start = TestGame.Window<Window_Start>(WindowName.Window_Start);
+        Assert.Equal(AppConst.SpeedUp, start.m_Speed);
+        Assert.True(Play.Until(() => start.m_PointerTweener != null));
+        Assert.Equal(AppConst.SpeedNormal, start.m_Speed);
+        Host.SetMouse(new Vector2(600, 300), down: true, held: true);
+        Host.Frame();
+        Host.SetMouse(new Vector2(350, 300), held: true);
+        Host.Frame();
+        Assert.Equal(-AppConst.SpeedNormal, start.m_Speed);
+        Assert.Equal(-1, level.m_CHMain.m_Root.localScale.x);
+    }
+
+    [Fact]
+    public void Level6_PosterPopSpeedsTimeUpUntilTheCloseTrigger()
+    {
+        var level = Play.Level(5);
+        var start = TestGame.Window<Window_Start>(WindowName.Window_Start);
+        level.m_Pops[0].Btn_OpenPop();
+        Assert.Equal(5, Time.timeScale);
+        Assert.True(start.m_PopCloseTrigger.enabled && start.m_ChangeDirectionAble);
+        Assert.Equal("Poster text 1", ((Pop6Poster)level.m_Pops[0]).m_LnaguageTexts[0].text);
+        start.Btn_ClosePop();
+        Assert.Equal(1, Time.timeScale);
+        Assert.False(start.m_PopCloseTrigger.enabled || start.m_ChangeDirectionAble);
+        Assert.False(level.m_Pops[0].gameObject.activeSelf);
+    }
 }
