@@ -49,6 +49,9 @@ public class BagTests
         Assert.False(item.m_Icon.enabled);
         Host.Run(0.6f);
         Assert.True(item.m_Icon.enabled);
+
+        Play.Operation("NoSuchHandler", "1");
+        Assert.Contains("error: SendMessage NoSuchHandler has no receiver!", Host.Logs);
     }
 
     [Fact]

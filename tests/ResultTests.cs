@@ -39,6 +39,13 @@ public class ResultTests
         Assert.Contains("url " + AppConst.TrickUrl, Host.Records);
         Play.Result.Btn_Share();
         Assert.Contains(Host.Records, r => r.StartsWith("android Share(") && r.Contains("ScreenShot.jpg"));
+        AdManager.Instance.ShowBannerMed();
+        Play.Result.Btn_GetHint();
+        var hint = TestGame.Window<Window_Hint>(WindowName.Window_Hint);
+        Assert.True(hint.gameObject.activeInHierarchy);
+        Assert.Equal("L0H0", hint.m_HintPic.sprite.name);
+        Assert.False(AdManager.Instance.m_BannerMed.Visible);
+        hint.OnClose();
 
         Play.Result.Btn_Next();
         Assert.False(Play.Ended);
