@@ -94,9 +94,8 @@ namespace UnityEngine
         static bool Runs(MonoBehaviour b) => !b.m_Destroyed && b.m_Enabled && b.m_Awoken && b.gameObject.activeInHierarchy;
 
         // --- input and events ---
-        public static void SetMouse(Vector2 position, bool down = false, bool up = false, bool held = false) => Input.Set(position, down, up, held);
+        public static void SetMouse(Vector2 position, bool down = false, bool up = false) => Input.Set(position, down, up);
         public static void SetTouch(TouchPhase phase, Vector2 position) => Input.SetTouch(phase, position);
-        public static void ClearTouches() => Input.s_Touches.Clear();
 
         /// <summary>A tap on the object: its click handlers, as the event system would call them.</summary>
         public static void Click(GameObject target) =>

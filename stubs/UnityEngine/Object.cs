@@ -24,13 +24,6 @@ namespace UnityEngine
         public override string ToString() => name + " (" + GetType().Name + ")";
 
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            var copy = Instantiate(original);
-            var go = copy as GameObject ?? (copy as Component).gameObject;
-            go.transform.SetParent(parent, false);
-            return copy;
-        }
         public static Object Instantiate(Object original)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -45,7 +38,6 @@ namespace UnityEngine
         {
             if (obj != null) Host.s_ToDestroy.Add(obj);
         }
-        public static void DestroyImmediate(Object obj) => Host.DestroyNow(obj);
         public static T FindObjectOfType<T>() where T : Object
         {
             foreach (var b in Host.s_Behaviours) if (b is T t && !b.m_Destroyed && !b.gameObject.m_Asset) return t;
@@ -106,7 +98,6 @@ namespace UnityEngine
         public T GetComponent<T>() => transform.GetComponent<T>();
         public Component GetComponent(Type type) => transform.GetComponent(type);
         public T[] GetComponents<T>() => transform.GetComponents<T>();
-        public T GetComponentInChildren<T>() => transform.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => transform.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => transform.GetComponentInParent<T>();
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => transform.SendMessage(methodName, value, options);
@@ -136,11 +127,6 @@ namespace UnityEngine
             var list = new List<T>();
             foreach (var c in m_GameObject.m_Components) if (c is T t && !c.m_Destroyed) list.Add(t);
             return list.ToArray();
-        }
-        public T GetComponentInChildren<T>()
-        {
-            var all = GetComponentsInChildren<T>();
-            return all.Length > 0 ? all[0] : default(T);
         }
         // the object itself first, then its children depth first; inactive ones only when asked, as Unity
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -226,14 +212,6 @@ namespace UnityEngine
         {
             foreach (var co in m_Coroutines) co.m_Stopped = true;
         }
-        public void Invoke(string methodName, float time) =>
-            StartCoroutine(InvokeLater(methodName, time));
-        IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Host.FindMethod(GetType(), methodName)?.Invoke(this, null);
-        }
-        public static void print(object message) => Debug.Log(message);
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

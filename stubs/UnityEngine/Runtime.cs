@@ -8,7 +8,6 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public class YieldInstruction { internal virtual bool keepWaiting => false; }
-    public class CustomYieldInstruction : YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction
     {
         readonly double m_Until;
@@ -63,17 +62,16 @@ namespace UnityEngine
 
     public static class Time
     {
-        internal static double s_Time, s_Unscaled, s_Real;
+        internal static double s_Time, s_Real;
         public static float timeScale = 1;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float time => (float)s_Time;
-        public static float unscaledTime => (float)s_Unscaled;
         public static float realtimeSinceStartup => (float)s_Real;
         public static int frameCount { get; private set; }
         internal static void Reset()
         {
-            s_Time = s_Unscaled = s_Real = 0;
+            s_Time = s_Real = 0;
             timeScale = 1;
             deltaTime = unscaledDeltaTime = 0;
             frameCount = 0;
@@ -83,7 +81,6 @@ namespace UnityEngine
             unscaledDeltaTime = seconds;
             deltaTime = seconds * timeScale;
             s_Time += deltaTime;
-            s_Unscaled += seconds;
             s_Real += seconds;
             frameCount++;
         }
@@ -98,20 +95,18 @@ namespace UnityEngine
 
     public static class Input
     {
-        static bool s_Down, s_Up, s_Held;
+        static bool s_Down, s_Up;
         public static Vector3 mousePosition { get; private set; }
         internal static readonly List<Touch> s_Touches = new List<Touch>();
         public static int touchCount => s_Touches.Count;
         public static Touch GetTouch(int index) => s_Touches[index];
         public static bool GetMouseButtonDown(int button) => button == 0 && s_Down;
         public static bool GetMouseButtonUp(int button) => button == 0 && s_Up;
-        public static bool GetMouseButton(int button) => button == 0 && (s_Held || s_Down);
-        internal static void Set(Vector2 position, bool down, bool up, bool held)
+        internal static void Set(Vector2 position, bool down, bool up)
         {
             mousePosition = position;
             s_Down |= down;
             s_Up |= up;
-            s_Held = held;
         }
         internal static void SetTouch(TouchPhase phase, Vector2 position)
         {
@@ -119,7 +114,7 @@ namespace UnityEngine
             s_Touches.Add(new Touch { phase = phase, position = position });
         }
         internal static void EndFrame() { s_Down = s_Up = false; }
-        internal static void Reset() { s_Down = s_Up = s_Held = false; mousePosition = Vector3.zero; s_Touches.Clear(); }
+        internal static void Reset() { s_Down = s_Up = false; mousePosition = Vector3.zero; s_Touches.Clear(); }
     }
 
     public enum ScreenOrientation { Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }

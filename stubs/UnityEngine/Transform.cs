@@ -1,12 +1,11 @@
 // Stand-in for Unity's Transform and RectTransform: parents, children with sibling order, local and world
 // position / rotation / scale. World position is the parents' positions and scales added up (rotation of a
 // parent does not move its children); anchoredPosition is the local x and y. Nothing is laid out or drawn.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal RectTransform m_Parent;
         internal readonly List<RectTransform> m_Children = new List<RectTransform>();
@@ -21,7 +20,6 @@ namespace UnityEngine
         }
         public int childCount => m_Children.Count;
         public Transform GetChild(int index) => m_Children[index];
-        public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
 
         public Vector3 lossyScale => m_Parent == null ? localScale : Vector3.Scale(m_Parent.lossyScale, localScale);
         public Vector3 position
@@ -78,12 +76,6 @@ namespace UnityEngine
             s.Insert(System.Math.Max(0, System.Math.Min(index, s.Count)), (RectTransform)this);
         }
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public Transform Find(string n)
-        {
-            foreach (var c in m_Children) if (c.name == n) return c;
-            return null;
-        }
     }
 
     public class RectTransform : Transform

@@ -189,9 +189,9 @@ public class Levels1To7Tests
         Assert.Equal(AppConst.SpeedUp, start.m_Speed);
         Assert.True(Play.Until(() => start.m_PointerTweener != null));
         Assert.Equal(AppConst.SpeedNormal, start.m_Speed);
-        Host.SetMouse(new Vector2(600, 300), down: true, held: true);
+        Host.SetMouse(new Vector2(600, 300), down: true);
         Host.Frame();
-        Host.SetMouse(new Vector2(350, 300), held: true);
+        Host.SetMouse(new Vector2(350, 300));
         Host.Frame();
         Assert.Equal(-AppConst.SpeedNormal, start.m_Speed);
         Assert.Equal(-1, level.m_CHMain.m_Root.localScale.x);
