@@ -88,5 +88,7 @@ public static class Play
     public static bool Won => Ended && Result.m_SuccessFailedGo[0].activeSelf;
     /// <summary>The failure type shown, or -1.</summary>
     public static int FailedType => Ended ? System.Array.FindIndex(Result.m_FailedGo, g => g.activeSelf) : -1;
+    /// <summary>How the level stands, for a failing assertion's message.</summary>
+    public static string State => "won " + Won + " type " + FailedType + " time " + Time.time + " logs " + string.Join(";", Host.Logs);
     public static bool Arrived(int stop) => LevelManager.Instance.m_LevelNow.m_StopPosX[stop] == float.MinValue;
 }

@@ -4,9 +4,7 @@ using Xunit;
 
 public class Levels14To19Tests
 {
-    static void Wait(float seconds) => Play.Until(() => false, seconds);
 
-    static string Why() => "won " + Play.Won + " type " + Play.FailedType + " time " + Time.time + " logs " + string.Join(";", Host.Logs);
 
     [Fact]
     public void Level14_RiceSymbolAndBellLeadTheZombieAwayAndWins()
@@ -19,7 +17,7 @@ public class Levels14To19Tests
             Play.Operation("ClickEvent");
         }
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.Won, Why());
+        Assert.True(Play.Won, Play.State);
     }
 
     [Fact]
@@ -29,7 +27,7 @@ public class Levels14To19Tests
         Assert.True(Play.Until(() => Play.Arrived(0)));
         Play.Operation("ClickEvent");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.FailedType == 1, Why());
+        Assert.True(Play.FailedType == 1, Play.State);
     }
 
     [Fact]
@@ -47,7 +45,7 @@ public class Levels14To19Tests
         Play.Select("L15LightWithBottle");
         Play.Operation("VampireCatchedClickEvent");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.Won, Why());
+        Assert.True(Play.Won, Play.State);
     }
 
     [Fact]
@@ -56,7 +54,7 @@ public class Levels14To19Tests
         Play.Level(14);
         Play.Operation("GetL15Cross");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.FailedType == 2, Why());
+        Assert.True(Play.FailedType == 2, Play.State);
     }
 
     [Fact]
@@ -71,7 +69,7 @@ public class Levels14To19Tests
         foreach (var food in new[] { "GetPeanut", "GetPeanut", "GetSalt", "GetCucumber", "GetMincedchicken", "GetOil", "GetScallion" })
         {
             Play.Operation(food);
-            Wait(food == "GetOil" ? 1.7f : 1.2f);
+            Host.Run(food == "GetOil" ? 1.7f : 1.2f);
         }
         Play.Operation("CookingClickEvent");
         Assert.True(Play.Until(() => Play.Arrived(1)));
@@ -80,8 +78,8 @@ public class Levels14To19Tests
         int captures = Host.Records.Count(r => r.StartsWith("capture"));
         Play.Operation("ClickGril");
         Assert.True(Play.Until(() => Play.Ended));
-        Wait(5);
-        Assert.True(Play.Won && Play.FailedType == -1, Why());
+        Host.Run(5);
+        Assert.True(Play.Won && Play.FailedType == -1, Play.State);
         Assert.Equal(captures + 1, Host.Records.Count(r => r.StartsWith("capture")));   // Failed() would capture again
     }
 
@@ -92,12 +90,12 @@ public class Levels14To19Tests
         Assert.True(Play.Until(() => Play.Arrived(0)));
         Play.Operation("ClickStairs");
         level.Btn_ToRight();
-        Wait(0.5f);
+        Host.Run(0.5f);
         level.Btn_ToLeft();
         Assert.True(Play.Until(() => level.m_Pops[1].transform.localScale == Vector3.one));
         Play.Operation("ClickL17Btn");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.Won, Why());
+        Assert.True(Play.Won, Play.State);
     }
 
     [Fact]
@@ -108,7 +106,7 @@ public class Levels14To19Tests
         Play.Operation("ClickStairs");
         level.Btn_ToLeft();
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.FailedType == 1, Why());
+        Assert.True(Play.FailedType == 1, Play.State);
     }
 
     [Fact]
@@ -119,7 +117,7 @@ public class Levels14To19Tests
         Assert.Equal(Vector3.zero, pop.transform.localScale);
         Time.timeScale = 0;
         pop.Btn_OpenPop();
-        Wait(0.3f);
+        Host.Run(0.3f);
         Assert.Equal(Vector3.one, pop.transform.localScale);
         Assert.True(pop.gameObject.activeSelf);
         pop.Btn_ClosePop();
@@ -139,10 +137,10 @@ public class Levels14To19Tests
         Play.Operation("GetL18Papapa");
         Play.Select("L18Papapa");
         Play.Operation("ClickCarEvent");
-        Wait(2);
+        Host.Run(2);
         Play.Operation("GetL18Inside");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.Won, Why());
+        Assert.True(Play.Won, Play.State);
     }
 
     [Fact]
@@ -152,7 +150,7 @@ public class Levels14To19Tests
         Assert.True(Play.Until(() => Play.Arrived(0)));
         Play.Operation("GetL18Papapa");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.FailedType == 2, Why());
+        Assert.True(Play.FailedType == 2, Play.State);
     }
 
     // past the third store the phone's report call lights up; calling it sends a car for the old mother
@@ -179,7 +177,7 @@ public class Levels14To19Tests
         Assert.True(Play.Until(() => level.m_Pops[2].transform.localScale == Vector3.one, 1));
         Play.Operation("SetL19Door");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.Won, Why());
+        Assert.True(Play.Won, Play.State);
     }
 
     [Fact]
@@ -190,7 +188,7 @@ public class Levels14To19Tests
         Play.Operation("GetInWay");
         for (int i = 0; i < 3; i++) Play.Operation("SelectedLeft");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.FailedType == 0, Why());
+        Assert.True(Play.FailedType == 0, Play.State);
         Assert.Equal("True", GameDataManager.GetSerializeData(AppConst.GameGlobalFile, "L18A2"));
     }
 }

@@ -27,7 +27,6 @@ public class Levels1To7Tests
     }
 
     static bool Stopped => TestGame.Window<Window_Start>(WindowName.Window_Start).m_StopMove;
-    static string State() => "won " + Play.Won + " type " + Play.FailedType + " time " + Time.time + " logs " + string.Join(";", Host.Logs);
 
     [Fact]
     public void Level2_BellScaresThePigeonsAndTheCardOpensTheDoor()
@@ -41,7 +40,7 @@ public class Levels1To7Tests
         Play.Select("L2Card");
         Play.Operation("ClickL2LockDoor");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.Won, State());
+        Assert.True(Play.Won, Play.State);
     }
 
     [Fact]
@@ -51,7 +50,7 @@ public class Levels1To7Tests
         Assert.True(Play.Until(() => Play.Arrived(0)));
         Play.Operation("SetL2Gugugu");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.FailedType == 2, State());
+        Assert.True(Play.FailedType == 2, Play.State);
     }
 
     [Fact]
@@ -64,7 +63,7 @@ public class Levels1To7Tests
         Assert.True(Play.Until(() => Stopped));
         Play.Operation("ClickL3Btn");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.Won, State());
+        Assert.True(Play.Won, Play.State);
     }
 
     [Fact]
@@ -74,7 +73,7 @@ public class Levels1To7Tests
         Assert.True(Play.Until(() => Play.Arrived(1)));
         Play.Operation("SetL3FellDownTree");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.FailedType == 1, State());
+        Assert.True(Play.FailedType == 1, Play.State);
     }
 
     [Fact]
@@ -88,7 +87,7 @@ public class Levels1To7Tests
         Play.Operation("SetL4Door");
         Play.Operation("SetL4Door");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.Won, State());
+        Assert.True(Play.Won, Play.State);
     }
 
     [Fact]
@@ -100,7 +99,7 @@ public class Levels1To7Tests
         Play.Operation("SetL4Door");
         Play.Operation("SetL4Door");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.FailedType == 1, State());
+        Assert.True(Play.FailedType == 1, Play.State);
     }
 
     [Fact]
@@ -114,7 +113,7 @@ public class Levels1To7Tests
         Assert.True(Play.Until(() => Stopped));
         Play.Operation("GetL5Inside");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.Won, State());
+        Assert.True(Play.Won, Play.State);
     }
 
     [Fact]
@@ -124,7 +123,7 @@ public class Levels1To7Tests
         Assert.True(Play.Until(() => Play.Arrived(0)));
         Play.Operation("GetL5BoltDriver");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.FailedType == 2, State());
+        Assert.True(Play.FailedType == 2, Play.State);
     }
 
     [Fact]
@@ -139,7 +138,7 @@ public class Levels1To7Tests
         Play.Select("L6Paper");
         Play.Operation("SetL6Hand");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.Won, State());
+        Assert.True(Play.Won, Play.State);
     }
 
     [Fact]
@@ -154,7 +153,7 @@ public class Levels1To7Tests
         Play.Select("L6SandPaper");
         Play.Operation("SetL6Hand");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.FailedType == 2, State());
+        Assert.True(Play.FailedType == 2, Play.State);
     }
 
     [Fact]
@@ -168,7 +167,7 @@ public class Levels1To7Tests
             Play.Operation("SetChMain");
         }
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.Won, State());
+        Assert.True(Play.Won, Play.State);
     }
 
     [Fact]
@@ -178,7 +177,7 @@ public class Levels1To7Tests
         Assert.True(Play.Until(() => Play.Arrived(0)));
         Play.Operation("Boat");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.FailedType == 2, State());
+        Assert.True(Play.FailedType == 2, Play.State);
     }
 
     [Fact]

@@ -7,8 +7,6 @@ public class Levels20To26Tests
     static Window_Bag Bag => TestGame.Window<Window_Bag>(WindowName.Window_Bag);
     // the rider has reached the level's last stop (which stays unmarked until the level finishes)
     static bool AtLastStop(LevelBase level) => Start.m_GroundRoot.anchoredPosition.x <= level.m_StopPosX[level.m_StopPosX.Length - 1];
-    static void Wait(float seconds) => Play.Until(() => false, seconds);
-    static string State => "won " + Play.Won + " type " + Play.FailedType + " time " + Time.time + " logs " + string.Join(";", Host.Logs);
 
     [Fact]
     public void Level20_SugarForTheChildAndTheClockSentTheGrannyAwaySoTheRiderGetsInside()
@@ -21,18 +19,18 @@ public class Levels20To26Tests
         Play.Operation("ChildClickEvent");
         Play.Operation("StaffClickEvent");
         Assert.True(Play.Until(() => Play.Arrived(2)));
-        Assert.True(Play.Until(() => Play.Arrived(3)), State);
+        Assert.True(Play.Until(() => Play.Arrived(3)), Play.State);
         for (int i = 0; i < 3; i++)
         {
             Play.Operation("ClickClockEvent");
-            Wait(0.5f);
+            Host.Run(0.5f);
         }
         Assert.True(Play.Until(() => level.m_OldMotherWalkAway.rectTransform.anchoredPosition.x == -660));
         Start.ChangeDirection(1);
-        Assert.True(Play.Until(() => AtLastStop(level)), State);
+        Assert.True(Play.Until(() => AtLastStop(level)), Play.State);
         Play.Operation("GetL20Inside");
-        Assert.True(Play.Until(() => Play.Ended), State);
-        Assert.True(Play.Won, State);
+        Assert.True(Play.Until(() => Play.Ended), Play.State);
+        Assert.True(Play.Won, Play.State);
     }
 
     [Fact]
@@ -41,15 +39,15 @@ public class Levels20To26Tests
         var level = (Level21)Play.Level(20);
         Assert.True(Play.Until(() => Play.Arrived(0)));
         Play.Operation("ClickManEvent");
-        Assert.True(Play.Until(() => Play.Arrived(1)), State);
+        Assert.True(Play.Until(() => Play.Arrived(1)), Play.State);
         for (int i = 0; i < level.m_MaxClickTimes; i++) Play.Operation("LightClickEvent");
         Assert.Equal(1f, level.m_BatteryPower.fillAmount);
-        Assert.True(Play.Until(() => Play.Arrived(2)), State);
+        Assert.True(Play.Until(() => Play.Arrived(2)), Play.State);
         Start.ChangeDirection(1);
-        Assert.True(Play.Until(() => AtLastStop(level)), State);
+        Assert.True(Play.Until(() => AtLastStop(level)), Play.State);
         Play.Operation("GetL21Inside");
-        Assert.True(Play.Until(() => Play.Ended), State);
-        Assert.True(Play.Won, State);
+        Assert.True(Play.Until(() => Play.Ended), Play.State);
+        Assert.True(Play.Won, Play.State);
     }
 
     [Fact]
@@ -59,21 +57,21 @@ public class Levels20To26Tests
         Assert.True(Play.Until(() => Play.Arrived(0)));
         Play.Select("L22Magnet");
         Play.Operation("BigTurnClickEvent");
-        Assert.True(Play.Until(() => Bag.HasItem("L22CowToy")), State);
-        Assert.True(Play.Until(() => Play.Arrived(1)), State);
+        Assert.True(Play.Until(() => Bag.HasItem("L22CowToy")), Play.State);
+        Assert.True(Play.Until(() => Play.Arrived(1)), Play.State);
         Play.Operation("Merchant");
         Play.Operation("SetL22BabyCar");
-        Assert.True(Play.Until(() => level.m_PageDad.anchoredPosition.y <= -72), State);
+        Assert.True(Play.Until(() => level.m_PageDad.anchoredPosition.y <= -72), Play.State);
         Play.Operation("GetL22Teers");
-        Assert.True(Play.Until(() => Play.Arrived(3)), State);
+        Assert.True(Play.Until(() => Play.Arrived(3)), Play.State);
         Play.Select("L22MagicBean");
         Play.Operation("CaneVimeClickEvent");
         Play.Select("L22GeorgesTeer");
         Play.Operation("CaneVimeClickEvent");
-        Wait(1);
+        Host.Run(1);
         Play.Operation("SendFoodClickEvent");
-        Assert.True(Play.Until(() => Play.Ended), State);
-        Assert.True(Play.Won, State);
+        Assert.True(Play.Until(() => Play.Ended), Play.State);
+        Assert.True(Play.Won, Play.State);
     }
 
     [Fact]
@@ -82,11 +80,11 @@ public class Levels20To26Tests
         Play.Level(21);
         Assert.True(Play.Until(() => Play.Arrived(0)));
         Start.ChangeDirection(1);
-        Assert.True(Play.Until(() => Play.Arrived(1)), State);
+        Assert.True(Play.Until(() => Play.Arrived(1)), Play.State);
         Start.ChangeDirection(1);
-        Assert.True(Play.Until(() => Play.Arrived(2)), State);
-        Assert.True(Play.Until(() => Start.m_Cars[0].gameObject.activeSelf), State);
-        Assert.True(Play.Until(() => Play.Ended), State);
+        Assert.True(Play.Until(() => Play.Arrived(2)), Play.State);
+        Assert.True(Play.Until(() => Start.m_Cars[0].gameObject.activeSelf), Play.State);
+        Assert.True(Play.Until(() => Play.Ended), Play.State);
         Assert.Equal(1, Play.FailedType);
     }
 
@@ -97,25 +95,25 @@ public class Levels20To26Tests
         Assert.True(Play.Until(() => Play.Arrived(0)));
         Play.Select("L23Earthworm");
         Play.Operation("ClickMoleEvent");
-        Assert.True(Play.Until(() => level.m_SaiMans[0].color == Color.clear), State);
+        Assert.True(Play.Until(() => level.m_SaiMans[0].color == Color.clear), Play.State);
         Play.Operation("GetL23Banana");
         Play.Select("L23Banana");
         Play.Operation("ClickInputerEvent");
-        Assert.True(Play.Until(() => level.ScreenMask.color != Color.white), State);
+        Assert.True(Play.Until(() => level.ScreenMask.color != Color.white), Play.State);
         Play.Operation("ScreenClickEvent");
         Play.Operation("ScreenClickEvent");
         Assert.Equal(Color.clear, level.m_Gangsters[0].color);
         Start.ChangeDirection(1);
-        Assert.True(Play.Until(() => Play.Arrived(2)), State);
+        Assert.True(Play.Until(() => Play.Arrived(2)), Play.State);
         Play.Operation("ScreenClickEvent");
         Assert.Equal(Color.clear, level.m_Staffs[0].color);
         Start.ChangeDirection(1);
-        Assert.True(Play.Until(() => Play.Arrived(4)), State);
+        Assert.True(Play.Until(() => Play.Arrived(4)), Play.State);
         Start.ChangeDirection(1);
-        Assert.True(Play.Until(() => AtLastStop(level)), State);
+        Assert.True(Play.Until(() => AtLastStop(level)), Play.State);
         Play.Operation("ClickDoorEvent");
-        Assert.True(Play.Until(() => Play.Ended), State);
-        Assert.True(Play.Won, State);
+        Assert.True(Play.Until(() => Play.Ended), Play.State);
+        Assert.True(Play.Won, Play.State);
     }
 
     [Fact]
@@ -125,8 +123,8 @@ public class Levels20To26Tests
         Assert.True(Play.Until(() => Play.Arrived(0)));
         Play.Operation("GetL23Banana");
         Assert.False(Bag.HasItem("L23Banana"));
-        Assert.True(Play.Until(() => Start.m_Cars[1].gameObject.activeSelf), State);
-        Assert.True(Play.Until(() => Play.Ended), State);
+        Assert.True(Play.Until(() => Start.m_Cars[1].gameObject.activeSelf), Play.State);
+        Assert.True(Play.Until(() => Play.Ended), Play.State);
         Assert.Equal(2, Play.FailedType);
     }
 
@@ -139,12 +137,12 @@ public class Levels20To26Tests
         Play.Operation("GetL24LuckyCharm");
         Assert.True(Bag.HasItem("L24LuckyCharm"));
         Play.Operation("PageClickEvent");
-        Assert.True(Play.Until(() => !Start.m_StopMove), State);
+        Assert.True(Play.Until(() => !Start.m_StopMove), Play.State);
         Play.Select("L24LoveLove");
-        Assert.True(Play.Until(() => Play.Arrived(3)), State);
+        Assert.True(Play.Until(() => Play.Arrived(3)), Play.State);
         Assert.False(Bag.HasItem("L24LuckyCharm"));
-        Assert.True(Play.Until(() => Play.Ended), State);
-        Assert.True(Play.Won, State);
+        Assert.True(Play.Until(() => Play.Ended), Play.State);
+        Assert.True(Play.Won, Play.State);
     }
 
     [Fact]
@@ -153,8 +151,8 @@ public class Levels20To26Tests
         Play.Level(23);
         Assert.True(Play.Until(() => Play.Arrived(0)));
         Start.ChangeDirection(1);
-        Assert.True(Play.Until(() => Play.Arrived(1)), State);
-        Assert.True(Play.Until(() => Play.Ended), State);
+        Assert.True(Play.Until(() => Play.Arrived(1)), Play.State);
+        Assert.True(Play.Until(() => Play.Ended), Play.State);
         Assert.Equal(2, Play.FailedType);
     }
 
@@ -165,13 +163,13 @@ public class Levels20To26Tests
         Assert.True(Play.Until(() => Start.m_Speed == AppConst.SpeedNormal));
         Play.Operation("UncleClickEvent");
         Play.Select("L25Meat");
-        Assert.True(Play.Until(() => Play.Arrived(0)), State);
-        Assert.True(Play.Until(() => Start.m_PopCloseTrigger.enabled), State);
+        Assert.True(Play.Until(() => Play.Arrived(0)), Play.State);
+        Assert.True(Play.Until(() => Start.m_PopCloseTrigger.enabled), Play.State);
         Play.Operation("SetL25Meat");
-        Assert.True(Play.Until(() => !UIRoot.Instance.m_LoadingBG.raycastTarget), State);
+        Assert.True(Play.Until(() => !UIRoot.Instance.m_LoadingBG.raycastTarget), Play.State);
         Play.Operation("Finish");
-        Assert.True(Play.Until(() => Play.Ended), State);
-        Assert.True(Play.Won, State);
+        Assert.True(Play.Until(() => Play.Ended), Play.State);
+        Assert.True(Play.Won, Play.State);
         Assert.True(Play.Result.m_SpecialAD[0].enabled);
     }
 
@@ -179,25 +177,25 @@ public class Levels20To26Tests
     public void Level26_JumpTheStormBeatTheCloudsSunAndDragonAndTheLastLevelEndsInMoreGames()
     {
         var level = (Level26)Play.Level(25);
-        Assert.True(Play.Until(() => Play.Arrived(1)), State);
-        Wait(1.2f);
+        Assert.True(Play.Until(() => Play.Arrived(1)), Play.State);
+        Host.Run(1.2f);
         level.JumpBtn();
-        Assert.True(Play.Until(() => Play.Arrived(5)), State);
-        Wait(1);
+        Assert.True(Play.Until(() => Play.Arrived(5)), Play.State);
+        Host.Run(1);
         Play.Operation("SnowClound");
-        Assert.True(Play.Until(() => Play.Arrived(6)), State);
-        Wait(1);
+        Assert.True(Play.Until(() => Play.Arrived(6)), Play.State);
+        Host.Run(1);
         Play.Operation("SunLaugh");
-        Assert.True(Play.Until(() => Play.Arrived(7)), State);
-        Assert.True(Play.Until(() => level.m_Dragon.anchoredPosition.x == 220), State);
+        Assert.True(Play.Until(() => Play.Arrived(7)), Play.State);
+        Assert.True(Play.Until(() => level.m_Dragon.anchoredPosition.x == 220), Play.State);
         Play.Operation("FullScreenClickEvent");
-        Assert.True(Play.Until(() => Play.Arrived(9)), State);
-        Assert.True(Play.Until(() => Start.m_PopCloseTrigger.enabled), State);
+        Assert.True(Play.Until(() => Play.Arrived(9)), Play.State);
+        Assert.True(Play.Until(() => Start.m_PopCloseTrigger.enabled), Play.State);
         Play.Operation("ManModle", "0");
-        Assert.True(Play.Until(() => !UIRoot.Instance.m_LoadingBG.raycastTarget), State);
+        Assert.True(Play.Until(() => !UIRoot.Instance.m_LoadingBG.raycastTarget), Play.State);
         level.Btn_Success();
-        Assert.True(Play.Until(() => Play.Ended), State);
-        Assert.True(Play.Won, State);
+        Assert.True(Play.Until(() => Play.Ended), Play.State);
+        Assert.True(Play.Won, Play.State);
         Assert.False(Play.Result.m_NextGo.activeSelf);
         Play.Result.Btn_Back();
         Start.Btn_NextPre(1);
@@ -210,8 +208,8 @@ public class Levels20To26Tests
     public void Level26_WithoutAJumpTheStormCatchesTheRider()
     {
         var level = (Level26)Play.Level(25);
-        Assert.True(Play.Until(() => Play.Arrived(1)), State);
-        Assert.True(Play.Until(() => Play.Ended), State);
+        Assert.True(Play.Until(() => Play.Arrived(1)), Play.State);
+        Assert.True(Play.Until(() => Play.Ended), Play.State);
         Assert.Equal(1, Play.FailedType);
         Assert.True(level.m_Storm.GetComponent<StormBase>().m_BeCatched);
     }

@@ -4,7 +4,6 @@ using Xunit;
 
 public class Levels8To13Tests
 {
-    static string Why() => "won " + Play.Won + " type " + Play.FailedType + " time " + Time.time + " logs " + string.Join(";", Host.Logs);
     static Window_Bag Bag => TestGame.Window<Window_Bag>(WindowName.Window_Bag);
 
     [Fact]
@@ -22,7 +21,7 @@ public class Levels8To13Tests
         Play.Select("L8ClothPole");
         Play.Operation("SetFlag");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.Won, Why());
+        Assert.True(Play.Won, Play.State);
     }
 
     [Fact]
@@ -31,7 +30,7 @@ public class Levels8To13Tests
         Play.Level(7);
         Play.Operation("GetL8ClothPole");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.FailedType == 2, Why());
+        Assert.True(Play.FailedType == 2, Play.State);
     }
 
     // the face shown: which of the object's first children (in their first order) is drawn last
@@ -50,13 +49,13 @@ public class Levels8To13Tests
         Assert.True(Play.Until(() => Play.Arrived(0)));
         Play.Operation("SetChain");
         Play.Operation("SetChMainFace");
-        Assert.True(Play.Until(() => Play.Arrived(3)), Why());
+        Assert.True(Play.Until(() => Play.Arrived(3)), Play.State);
         Assert.True(Play.Until(() =>
         {
             if (mine() != guard()) Play.Operation("ChangeChMainFace");
             return Play.Ended;
-        }), Why());
-        Assert.True(Play.Won, Why());
+        }), Play.State);
+        Assert.True(Play.Won, Play.State);
     }
 
     [Fact]
@@ -68,13 +67,13 @@ public class Levels8To13Tests
         Assert.True(Play.Until(() => Play.Arrived(0)));
         Play.Operation("SetChain");
         Play.Operation("SetChMainFace");
-        Assert.True(Play.Until(() => Play.Arrived(3)), Why());
+        Assert.True(Play.Until(() => Play.Arrived(3)), Play.State);
         Assert.True(Play.Until(() =>
         {
             if (mine() == guard()) Play.Operation("ChangeChMainFace");
             return Play.Ended;
-        }), Why());
-        Assert.True(Play.FailedType == 2, Why());
+        }), Play.State);
+        Assert.True(Play.FailedType == 2, Play.State);
     }
 
     [Fact]
@@ -86,7 +85,7 @@ public class Levels8To13Tests
         Play.Select("L10Tape");
         Play.Operation("SetDogs");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.Won, Why());
+        Assert.True(Play.Won, Play.State);
     }
 
     [Fact]
@@ -96,7 +95,7 @@ public class Levels8To13Tests
         Assert.True(Play.Until(() => Play.Arrived(0)));
         Play.Operation("SetL10Cloth");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.FailedType == 1, Why());
+        Assert.True(Play.FailedType == 1, Play.State);
     }
 
     // jumps when the storm comes near the rider
@@ -119,8 +118,8 @@ public class Levels8To13Tests
             foreach (var chicken in level.m_ChickenSpownPointL.GetComponentsInChildren<ChickenBase>().Concat(level.m_ChickenSpownPointR.GetComponentsInChildren<ChickenBase>()))
                 if (chicken.m_ClickChicken.raycastTarget) chicken.ClickChicken();
             return Play.Ended;
-        }), Why());
-        Assert.True(Play.Won, Why());
+        }), Play.State);
+        Assert.True(Play.Won, Play.State);
     }
 
     [Fact]
@@ -128,7 +127,7 @@ public class Levels8To13Tests
     {
         Play.Level(10);
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.FailedType == 1, Why());
+        Assert.True(Play.FailedType == 1, Play.State);
     }
 
     [Fact]
@@ -145,7 +144,7 @@ public class Levels8To13Tests
         Play.Select("L12ColaWithBlood");
         Play.Operation("SetVampire");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.Won, Why());
+        Assert.True(Play.Won, Play.State);
     }
 
     [Fact]
@@ -154,32 +153,32 @@ public class Levels8To13Tests
         Play.Level(11);
         Assert.True(Play.Until(() => Play.Arrived(1)));
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.FailedType == 1, Why());
+        Assert.True(Play.FailedType == 1, Play.State);
     }
 
     [Fact]
     public void Level13_GlutenFireThenTheBigKnifeOnTheDragonWins()
     {
         var level = (Level13)Play.Level(12);
-        Assert.True(Play.Until(() => !Bag.HasItem("L13Note")), Why());
+        Assert.True(Play.Until(() => !Bag.HasItem("L13Note")), Play.State);
         Play.Select("L13Gluten");
         Play.Operation("ChMain");
-        Assert.True(Play.Until(() => level.m_ChMainStand.raycastTarget), Why());
+        Assert.True(Play.Until(() => level.m_ChMainStand.raycastTarget), Play.State);
         Play.Select("L13BigKnife");
         Play.Operation("Caterpillar");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.Won, Why());
+        Assert.True(Play.Won, Play.State);
     }
 
     [Fact]
     public void Level13_HittingYourselfLosesTheBattle()
     {
         Play.Level(12);
-        Assert.True(Play.Until(() => !Bag.HasItem("L13Note")), Why());
+        Assert.True(Play.Until(() => !Bag.HasItem("L13Note")), Play.State);
         Play.Select("L13Stick");
         Play.Operation("ChMain");
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.FailedType == 1, Why());
+        Assert.True(Play.FailedType == 1, Play.State);
     }
 
     [Fact]
