@@ -11,9 +11,10 @@ namespace GoogleMobileAds.Api
     {
         // set by the host or a test: the next loads fail to load
         public static bool LoadFails;
-        public static float AdSeconds = 1;
+        // how long an ad plays
+        public const float AdSeconds = 1;
         public static void Initialize(string appId) { }
-        internal static void Reset() { LoadFails = false; AdSeconds = 1; }
+        internal static void Reset() { LoadFails = false; }
     }
 
     public class AdRequest

@@ -12,15 +12,13 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, object> s_Answers = new Dictionary<string, object>();
         // the scene object the plugin's callbacks go to
-        public static string CallbackObject = "GameManager";
-        public static float AdSeconds = 1;
-        protected readonly string m_ClassName;
+        const string CallbackObject = "GameManager";
 
-        public AndroidJavaObject(string className, params object[] args) { m_ClassName = className; }
+        public AndroidJavaObject(string className, params object[] args) { }
 
         /// <summary>For tests: what a Java method answers from now on.</summary>
         public static void SetAnswer(string method, object answer) => s_Answers[method] = answer;
-        internal static void Reset() { s_Answers.Clear(); CallbackObject = "GameManager"; AdSeconds = 1; }
+        internal static void Reset() => s_Answers.Clear();
 
         public void Call(string methodName, params object[] args) => Record(methodName, args);
         public T Call<T>(string methodName, params object[] args)
@@ -31,7 +29,7 @@ namespace UnityEngine
             {
                 var code = args.Length > 0 ? args[0] as string : null;
                 SendBack("OnByteDanceVideoStart", code);
-                Host.After(AdSeconds, () =>
+                Host.After(GoogleMobileAds.Api.MobileAds.AdSeconds, () =>
                 {
                     if (methodName == "ShowRewardVideo") SendBack("OnByteDanceReward", code);
                     SendBack("OnByteDanceVideoClose", code);

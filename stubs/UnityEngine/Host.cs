@@ -120,11 +120,6 @@ namespace UnityEngine
         {
             foreach (var b in s_Behaviours.ToArray()) if (Runs(b)) Call(b, "OnApplicationPause", paused);
         }
-        public static void TriggerEnter2D(GameObject target, GameObject other)
-        {
-            var col = other.GetComponent<Collider2D>() ?? other.AddComponent<Collider2D>();
-            foreach (var b in target.GetComponents<MonoBehaviour>()) if (Runs(b)) Call(b, "OnTriggerEnter2D", col);
-        }
 
         // 2D triggers: when two colliders' rectangles come to overlap, the behaviours on each get OnTriggerEnter2D
         internal static readonly List<Collider2D> s_Colliders = new List<Collider2D>();

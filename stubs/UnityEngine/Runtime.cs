@@ -206,11 +206,11 @@ namespace UnityEngine
         public void Play()
         {
             isPlaying = clip != null;
-            Host.Record((loop ? "loop " : "play ") + (clip != null ? clip.name : "none") + (mute || volume == 0 ? " (silent)" : ""));
+            Host.Record((loop ? "loop " : "play ") + Heard(clip));
         }
         public void Stop() { isPlaying = false; }
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1) =>
-            Host.Record("play " + (clip != null ? clip.name : "none") + (mute || volume == 0 ? " (silent)" : ""));
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1) => Host.Record("play " + Heard(clip));
+        string Heard(AudioClip clip) => (clip != null ? clip.name : "none") + (mute || volume == 0 ? " (silent)" : "");
     }
     public class ParticleSystem : Component
     {
