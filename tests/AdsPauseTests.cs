@@ -3,19 +3,12 @@ using GoogleMobileAds.Api;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
+using static TestGame;
 
 // JOBS.md 11, 12, 13
 public class AdsPauseTests
 {
-    static Window_Start Start => TestGame.Window<Window_Start>(WindowName.Window_Start);
     static bool Open(WindowName name) => WindowManager.Instance.GetWindow<WindowBase>(name) is WindowBase w && w.gameObject.activeInHierarchy;
-
-    static void BootAtLevel(int reached, System.Action setUp = null)
-    {
-        TestGame.Boot(setUp: setUp);
-        GameDataManager.SetSerializeData(AppConst.GameGlobalFile, AppConst.KeyLevelNow, reached.ToString());
-        TestGame.Boot(keepSave: true, setUp: setUp);
-    }
 
     [Fact]
     public void Interstitial_FromReachedLevel3AtMostEvery300SecondsAndNeverAfterRemoveAds()

@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 
 // JOBS.md 4: the taps a level's prefab carries (OperationGetSet) and the bag
 public class BagTests
@@ -40,8 +41,8 @@ public class BagTests
         Assert.Equal(Color.white, level.m_Gate.color);
         Assert.False(op.GetComponent<Image>().raycastTarget);
         Assert.Equal(1, level.m_StepNow);
-        Assert.Equal("True", GameDataManager.GetSerializeData(AppConst.GameGlobalFile, "L0H0"));
-        Assert.Equal("True", GameDataManager.GetSerializeData(AppConst.GameGlobalFile, "L0A2"));
+        Assert.Equal("True", Saved("L0H0"));
+        Assert.Equal("True", Saved("L0A2"));
         Assert.Contains("vibrate", Host.Records);
         Assert.Contains("play effect_gameclick", Host.Records);
 

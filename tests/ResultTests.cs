@@ -1,12 +1,11 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 // JOBS.md 6, 7, 8
 public class ResultTests
 {
-    static string Saved(string key) => GameDataManager.GetSerializeData(AppConst.GameGlobalFile, key);
-    static Window_Start Start => TestGame.Window<Window_Start>(WindowName.Window_Start);
 
     [Fact]
     public void Success_SavesTheNextLevelOnlyPastTheFurthestReached()

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class SaveTests
 {
@@ -12,7 +13,7 @@ public class SaveTests
         Assert.Contains("LevelNow", System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String(raw)));
 
         TestGame.Boot(keepSave: true);
-        Assert.Equal("5", GameDataManager.GetSerializeData(AppConst.GameGlobalFile, AppConst.KeyLevelNow));
-        Assert.Equal("True", GameDataManager.GetSerializeData(AppConst.GameGlobalFile, "L0H0"));
+        Assert.Equal("5", Saved(AppConst.KeyLevelNow));
+        Assert.Equal("True", Saved("L0H0"));
     }
 }

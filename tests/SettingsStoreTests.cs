@@ -2,12 +2,11 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static TestGame;
 
 // JOBS.md 9, 10, 16
 public class SettingsStoreTests
 {
-    static string Saved(string key) => GameDataManager.GetSerializeData(AppConst.GameGlobalFile, key);
-    static Window_Start Start => TestGame.Window<Window_Start>(WindowName.Window_Start);
 
     [Fact]
     public void Switches_AreAppliedSavedAndKeptAfterARestart()

@@ -2,11 +2,11 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 
 // JOBS.md 1, 2, 15, 17, 18, 19
 public class StartTests
 {
-    static Window_Start Start => TestGame.Window<Window_Start>(WindowName.Window_Start);
 
     [Fact]
     public void Boot_OpensTheStartWindowWithItsTextsAndTheMusic()
@@ -18,7 +18,7 @@ public class StartTests
         Assert.Equal("Level 1", Start.m_LevelText.text);
         Assert.True(SoundManager.Instance.m_ASBGM.isPlaying);
         Assert.Equal("bgm_main", SoundManager.Instance.m_ASBGM.clip.name);
-        Assert.Equal("True", GameDataManager.GetSerializeData(AppConst.GameGlobalFile, "L25H0"));
+        Assert.Equal("True", Saved("L25H0"));
         Assert.DoesNotContain(Host.Logs, l => l.StartsWith("error"));
     }
 
@@ -47,9 +47,7 @@ public class StartTests
     [Fact]
     public void PastTheLastLevel_StartBecomesMoreGames()
     {
-        TestGame.Boot();
-        GameDataManager.SetSerializeData(AppConst.GameGlobalFile, AppConst.KeyLevelNow, "26");
-        TestGame.Boot(keepSave: true);
+        BootAtLevel(26);
         Assert.Equal("Level 26", Start.m_LevelText.text);
         Start.Btn_NextPre(1);
         Assert.Equal("More games", Start.m_StartText.text);

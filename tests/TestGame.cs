@@ -46,6 +46,16 @@ public static class TestGame
     }
 
     public static T Window<T>(WindowName name) where T : WindowBase => WindowManager.Instance.GetWindow<T>(name);
+    public static Window_Start Start => Window<Window_Start>(WindowName.Window_Start);
+    public static string Saved(string key) => GameDataManager.GetSerializeData(AppConst.GameGlobalFile, key);
+
+    /// <summary>Boots the game with the save saying the level (0-based) was reached, as a restart after it would.</summary>
+    public static void BootAtLevel(int reached, Action setUp = null)
+    {
+        Boot(setUp: setUp);
+        GameDataManager.SetSerializeData(AppConst.GameGlobalFile, AppConst.KeyLevelNow, reached.ToString());
+        Boot(keepSave: true, setUp: setUp);
+    }
 }
 
 public static class Play

@@ -2,11 +2,11 @@ using System.Linq;
 using DG.Tweening;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 // issue 4: the game's timelines run on the DOTween replacement
 public class TweenTests
 {
-    static Window_Start Start => TestGame.Window<Window_Start>(WindowName.Window_Start);
 
     [Fact]
     public void TimerPointer_FailsTheLevelWithType0AfterItsTime()

@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class Levels14To19Tests
 {
@@ -189,6 +190,6 @@ public class Levels14To19Tests
         for (int i = 0; i < 3; i++) Play.Operation("SelectedLeft");
         Assert.True(Play.Until(() => Play.Ended));
         Assert.True(Play.FailedType == 0, Play.State);
-        Assert.Equal("True", GameDataManager.GetSerializeData(AppConst.GameGlobalFile, "L18A2"));
+        Assert.Equal("True", Saved("L18A2"));
     }
 }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class Levels1To7Tests
 {
@@ -13,7 +14,7 @@ public class Levels1To7Tests
         Play.Operation("ClickL1Gate");
         Assert.True(Play.Until(() => Play.Ended));
         Assert.True(Play.Won);
-        Assert.Equal("1", GameDataManager.GetSerializeData(AppConst.GameGlobalFile, AppConst.KeyLevelNow));
+        Assert.Equal("1", Saved(AppConst.KeyLevelNow));
     }
 
     [Fact]
@@ -21,12 +22,12 @@ public class Levels1To7Tests
     {
         Play.Level(0);
         Assert.True(Play.Until(() => Play.Arrived(0)));
-        TestGame.Window<Window_Start>(WindowName.Window_Start).ChangeDirection(1);
+        Start.ChangeDirection(1);
         Assert.True(Play.Until(() => Play.Ended));
-        Assert.True(Play.FailedType == 1, "won " + Play.Won + " type " + Play.FailedType + " time " + Time.time + " logs " + string.Join(";", Host.Logs));
+        Assert.True(Play.FailedType == 1, Play.State);
     }
 
-    static bool Stopped => TestGame.Window<Window_Start>(WindowName.Window_Start).m_StopMove;
+    static bool Stopped => Start.m_StopMove;
 
     [Fact]
     public void Level2_BellScaresThePigeonsAndTheCardOpensTheDoor()
@@ -184,15 +185,14 @@ public class Levels1To7Tests
     public void Level1_TheRiderSpeedsUpThenDrivesAndSlidingTurnsHim()
     {
         var level = Play.Level(0);
-        var start = TestGame.Window<Window_Start>(WindowName.Window_Start);
-        Assert.Equal(AppConst.SpeedUp, start.m_Speed);
-        Assert.True(Play.Until(() => start.m_PointerTweener != null));
-        Assert.Equal(AppConst.SpeedNormal, start.m_Speed);
+        Assert.Equal(AppConst.SpeedUp, Start.m_Speed);
+        Assert.True(Play.Until(() => Start.m_PointerTweener != null));
+        Assert.Equal(AppConst.SpeedNormal, Start.m_Speed);
         Host.SetMouse(new Vector2(600, 300), down: true);
         Host.Frame();
         Host.SetMouse(new Vector2(350, 300));
         Host.Frame();
-        Assert.Equal(-AppConst.SpeedNormal, start.m_Speed);
+        Assert.Equal(-AppConst.SpeedNormal, Start.m_Speed);
         Assert.Equal(-1, level.m_CHMain.m_Root.localScale.x);
     }
 
@@ -200,14 +200,13 @@ public class Levels1To7Tests
     public void Level6_PosterPopSpeedsTimeUpUntilTheCloseTrigger()
     {
         var level = Play.Level(5);
-        var start = TestGame.Window<Window_Start>(WindowName.Window_Start);
         level.m_Pops[0].Btn_OpenPop();
         Assert.Equal(5, Time.timeScale);
-        Assert.True(start.m_PopCloseTrigger.enabled && start.m_ChangeDirectionAble);
+        Assert.True(Start.m_PopCloseTrigger.enabled && Start.m_ChangeDirectionAble);
         Assert.Equal("Poster text 1", ((Pop6Poster)level.m_Pops[0]).m_LnaguageTexts[0].text);
-        start.Btn_ClosePop();
+        Start.Btn_ClosePop();
         Assert.Equal(1, Time.timeScale);
-        Assert.False(start.m_PopCloseTrigger.enabled || start.m_ChangeDirectionAble);
+        Assert.False(Start.m_PopCloseTrigger.enabled || Start.m_ChangeDirectionAble);
         Assert.False(level.m_Pops[0].gameObject.activeSelf);
     }
 }

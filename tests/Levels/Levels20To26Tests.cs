@@ -1,9 +1,9 @@
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class Levels20To26Tests
 {
-    static Window_Start Start => TestGame.Window<Window_Start>(WindowName.Window_Start);
     static Window_Bag Bag => TestGame.Window<Window_Bag>(WindowName.Window_Bag);
     // the rider has reached the level's last stop (which stays unmarked until the level finishes)
     static bool AtLastStop(LevelBase level) => Start.m_GroundRoot.anchoredPosition.x <= level.m_StopPosX[level.m_StopPosX.Length - 1];

@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class Levels8To13Tests
 {
@@ -109,7 +110,7 @@ public class Levels8To13Tests
     public void Level11_JumpingTheStormAndHittingEveryChickenWins()
     {
         var level = (Level11)Play.Level(10);
-        var start = TestGame.Window<Window_Start>(WindowName.Window_Start);
+        var start = Start;
         Assert.True(Play.Until(() => DodgeStorms(level) || Play.Arrived(1) && start.m_StopMove));
         Assert.True(Play.Until(() => DodgeStorms(level) || level.m_Storm.anchoredPosition == Vector2.zero));
         Play.Operation("ClickComputer");
