@@ -91,9 +91,24 @@ public class SettingsStoreTests
         store.Btn_Restore();
         Host.Run(1);
         Assert.Equal("Restore failed", UIRoot.Instance.m_Text.text);
+        UIRoot.Instance.m_Text.text = "";
+        Host.Run(25);
+        Assert.Equal("", UIRoot.Instance.m_Text.text);
         Assert.False(GameManager.m_RemoveAd || GameManager.m_GetAnswer);
         TestGame.Boot(keepSave: true);
         Assert.False(GameManager.m_RemoveAd || GameManager.m_GetAnswer);
+    }
+
+    [Fact]
+    public void Restore_WhenTheStoreFailedToStartAsksItToStartAgain()
+    {
+        TestGame.Boot(setUp: () => Application.internetReachability = NetworkReachability.NotReachable);
+        var store = WindowManager.Instance.OpenWindow<Window_Store>(WindowName.Window_Store);
+        Assert.Equal("Loading", store.m_PriceTexts[0].text);
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        store.Btn_Restore();
+        Host.Frame();
+        Assert.Equal("$0.99", store.m_PriceTexts[0].text);
     }
 
     [Fact]

@@ -1,5 +1,5 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing), a billing service: no store is reached. It initialises
-// with the products the game adds, each with a price, at the next frame. Every purchase is answered unpaid
+// with the products the game adds, each with a price, at the next frame (without a network it fails). Every purchase is answered unpaid
 // (OnPurchaseFailed) and a restore restores nothing, unless a test's own call (SetPaidForTest) makes it pay.
 using System;
 using System.Collections.Generic;
@@ -64,7 +64,10 @@ namespace UnityEngine.Purchasing
                 definition = new ProductDefinition { id = id },
                 metadata = new ProductMetadata { localizedPriceString = "$" + (i + 0.99m) }
             }).ToArray());
-            Host.After(0, () => listener.OnInitialized(store, store));
+            if (Application.internetReachability == NetworkReachability.NotReachable)
+                Host.After(0, () => listener.OnInitializeFailed(InitializationFailureReason.PurchasingUnavailable));
+            else
+                Host.After(0, () => listener.OnInitialized(store, store));
         }
 
         class Store : IStoreController, IExtensionProvider, IAppleExtensions

@@ -27,6 +27,17 @@ public class Levels1To7Tests
         Assert.True(Play.FailedType == 1, Play.State);
     }
 
+    [Fact]
+    public void OpeningALevel_LaysEveryGroundPieceOfItOnTheRoad()
+    {
+        TestGame.Boot();
+        var groundRoot = AssetBundleManager.Instance.LoadAsset<GameObject>(AssetBundleNames.prefabs, "Level1").GetComponent<LevelBase>().m_GroundRoot;
+        new GameObject("Ground2").transform.SetParent(groundRoot, false);
+        new GameObject("Ground3").transform.SetParent(groundRoot, false);
+        Start.Btn_Start();
+        Assert.Equal(0, LevelManager.Instance.m_LevelNow.m_GroundRoot.childCount);
+    }
+
     static bool Stopped => Start.m_StopMove;
 
     [Fact]

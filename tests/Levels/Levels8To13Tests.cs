@@ -99,6 +99,21 @@ public class Levels8To13Tests
         Assert.True(Play.FailedType == 1, Play.State);
     }
 
+    [Fact]
+    public void Level10_RingingTheBellAgainBringsTheDogsOnlyOnce()
+    {
+        var level = Play.Level(9);
+        Assert.True(Play.Until(() => Play.Arrived(0)));
+        Play.Operation("SetL10Cloth");
+        Start.ChangeDirection(-1);
+        float x = level.m_CHMain.m_Root.anchoredPosition.x;
+        Play.Operation("ClickBell");
+        Host.Run(3);
+        Play.Operation("ClickBell");
+        Host.Run(3);
+        Assert.Equal(x - 150, level.m_CHMain.m_Root.anchoredPosition.x, 1);
+    }
+
     // jumps when the storm comes near the rider
     static bool DodgeStorms(Level11 level)
     {

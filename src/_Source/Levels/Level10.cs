@@ -59,6 +59,8 @@ public class Level10 : LevelBase
             m_BellTrans.DORotate(new Vector3(0, 0, 20), 0.2f).SetLoops(4, LoopType.Yoyo).OnComplete(() => { m_BellDown = false; });
         }
 
+        if (m_DogComeOutAnim != null)
+            return;
         m_DogComeOutAnim = DOTween.Sequence()
             .AppendCallback(delegate
             {

@@ -53,7 +53,7 @@ public class LevelBase : GameBase
 
     public virtual void Init(LevelName levelName)
     {
-        m_TweenerIndex = DOTween.PlayingTweens().Count;
+        m_TweenerIndex = DOTween.PlayingTweens()?.Count ?? 0;
         m_Steps = new bool[m_StepMax];
         m_LevelName = levelName;
         for (int i = 0; i < m_Pops.Length; i++)

@@ -144,6 +144,11 @@ public class IAPManager : IStoreListener
     /// </summary>
     public void RestoreTransaction()
     {
+        if (!m_Inited)
+        {
+            Init();
+            return;
+        }
         //显示加载框
         UIRoot.Instance.ShowLoading();
         //如果20秒消息没有反馈,就关闭Loading和购买逻辑
@@ -153,6 +158,8 @@ public class IAPManager : IStoreListener
         {
             //隐藏加载框
             UIRoot.Instance.HideLoading();
+            //关闭购买消息检测
+            CoroutineManager.Instance.Remove(AppConst.KeyCoPurchase);
             if (result)
             {
                 UIRoot.Instance.ShowFloat(LanguageManager.Instance.GetLanguage(LanguageID.TxtRestoreSuccess));

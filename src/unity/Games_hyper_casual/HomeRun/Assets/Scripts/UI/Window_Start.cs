@@ -437,15 +437,15 @@ public class Window_Start : WindowBase
 
         for (int i = 0; i < levelBase.m_StopPosX.Length; i++)
             levelBase.m_StopPosX[i] -= m_SpeedUpPos;
-        for (int i = 0; ; i++)
+        for (; ; )
         {
-            RectTransform rect = levelBase.m_GroundRoot.GetChild(i).GetComponent<RectTransform>();
+            RectTransform rect = levelBase.m_GroundRoot.GetChild(0).GetComponent<RectTransform>();
             rect.SetParent(m_GroundRoot);
             rect.anchoredPosition = new Vector2(m_GroundStartMaxX, rect.anchoredPosition.y);
             m_GroundStartMaxX += rect.sizeDelta.x;
-            if (levelBase.m_GroundRoot.childCount > i + 1)
+            if (levelBase.m_GroundRoot.childCount > 0)
             {
-                RectTransform rect2 = levelBase.m_GroundRoot.GetChild(i + 1).GetComponent<RectTransform>();
+                RectTransform rect2 = levelBase.m_GroundRoot.GetChild(0).GetComponent<RectTransform>();
                 m_GroundStartMaxX += rect2.anchoredPosition.x - rect.sizeDelta.x;
             }
             else
