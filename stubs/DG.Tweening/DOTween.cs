@@ -33,8 +33,12 @@ namespace DG.Tweening
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) =>
             ShortcutExtensions.Make(null, getter, setter, endValue, duration, (a, b, p) => a + (b - a) * p, false);
 
-        // the playing top-level tweens, in the order they were made; empty when none
-        public static List<Tween> PlayingTweens() => s_Tweens.FindAll(t => t.m_Playing);
+        // the playing top-level tweens, in the order they were made; null when none
+        public static List<Tween> PlayingTweens()
+        {
+            var playing = s_Tweens.FindAll(t => t.m_Playing);
+            return playing.Count > 0 ? playing : null;
+        }
 
         internal static void Tick(float deltaTime, float unscaledDeltaTime)
         {
