@@ -33,9 +33,9 @@ public class WindowManager : MonoBehaviour
         if (!m_WindowDic.TryGetValue(widnowName, out window))
         {
             var windowRsc = AssetBundleManager.Instance.LoadAsset<GameObject>(AssetBundleNames.prefabs, widnowName.ToString());
-            GameObject go = Instantiate(windowRsc) as GameObject;
+            GameObject go = Instantiate(windowRsc);
             window = go.GetComponent<WindowBase>();
-            window.transform.SetParent(UIRoot.Instance.m_WindowPanels[(int)window.m_Depth], false);
+            window.transform.SetParent(UIRoot.Instance.m_WindowPanels[window.m_Depth], false);
             m_WindowDic.Add(widnowName, window);
             window.Init(widnowName);
         }

@@ -45,7 +45,7 @@ public class LevelManager : MonoBehaviour
         if (!m_LevelDic.TryGetValue(levelName, out level))
         {
             var levelRsc = AssetBundleManager.Instance.LoadAsset<GameObject>(AssetBundleNames.prefabs, levelName.ToString());
-            GameObject go = Instantiate(levelRsc) as GameObject;
+            GameObject go = Instantiate(levelRsc);
             level = go.GetComponent<LevelBase>();
             level.transform.SetParent(UIRoot.Instance.m_LevelPanel[0], false);
             level.Init(levelName);
@@ -108,7 +108,7 @@ public class LevelManager : MonoBehaviour
         if (!m_BagPopDic.TryGetValue(bagPopName, out pop))
         {
             var bagPop = AssetBundleManager.Instance.LoadAsset<GameObject>(AssetBundleNames.prefabs, bagPopName);
-            GameObject go = Instantiate(bagPop) as GameObject;
+            GameObject go = Instantiate(bagPop);
             pop = go.GetComponent<BagPopBase>();
             //缓存弹框
             m_BagPopDic.Add(bagPopName, pop);
