@@ -201,14 +201,14 @@ public class Level21 : LevelBase
         m_GirlBubbles = new GameObject[m_BubblesNum];
         for (int i = 0; i < m_BubblesNum; i++)
         {
-            GameObject boyBubble = Instantiate(AssetBundleManager.Instance.LoadAsset<GameObject>(AssetBundleNames.prefabs, "GirlBubble"));
-            GameObject girlBubble = Instantiate(AssetBundleManager.Instance.LoadAsset<GameObject>(AssetBundleNames.prefabs, "BoyBubble"));
-            boyBubble.SetActive(false);
+            GameObject girlBubble = Instantiate(AssetBundleManager.Instance.LoadAsset<GameObject>(AssetBundleNames.prefabs, "GirlBubble"));
+            GameObject boyBubble = Instantiate(AssetBundleManager.Instance.LoadAsset<GameObject>(AssetBundleNames.prefabs, "BoyBubble"));
             girlBubble.SetActive(false);
-            boyBubble.transform.SetParent(m_BubbleSpown, false);
+            boyBubble.SetActive(false);
             girlBubble.transform.SetParent(m_BubbleSpown, false);
-            m_GirlBubbles[i] = boyBubble;
-            m_BoyBubbles[i] = girlBubble;
+            boyBubble.transform.SetParent(m_BubbleSpown, false);
+            m_GirlBubbles[i] = girlBubble;
+            m_BoyBubbles[i] = boyBubble;
         }
 
     }
