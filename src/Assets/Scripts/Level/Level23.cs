@@ -307,19 +307,19 @@ public class Level23 : LevelBase
 		}
 	}
 
-	private void SpownItem(GameObject CopyObj, int num)
+	private void SpownItem(GameObject CopyObj, int count)
 	{
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < count; i++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(CopyObj);
-			gameObject.transform.SetParent(this.m_SpownPoint, false);
+			GameObject item = UnityEngine.Object.Instantiate<GameObject>(CopyObj);
+			item.transform.SetParent(this.m_SpownPoint, false);
 		}
 	}
 
 	private void StartTurnGold()
 	{
 		SoundManager.Instance.PlayEffect(SoundName.effect_L23money, true);
-		float num = 0f;
+		float delay = 0f;
 		this.SpownItem(this.m_Corn, 10);
 		for (int i = 0; i < 3; i++)
 		{
@@ -328,8 +328,8 @@ public class Level23 : LevelBase
 		this.m_GoldsAndCorns = this.m_SpownPoint.GetComponentsInChildren<RectTransform>();
 		for (int j = 1; j < this.m_GoldsAndCorns.Length; j++)
 		{
-			num += UnityEngine.Random.Range(0f, 0.1f);
-			this.GoldThroughOut(this.m_GoldsAndCorns[j], num);
+			delay += UnityEngine.Random.Range(0f, 0.1f);
+			this.GoldThroughOut(this.m_GoldsAndCorns[j], delay);
 		}
 	}
 }
