@@ -290,10 +290,10 @@ public class Level23 : LevelBase
 
 	private void GoldThroughOut(RectTransform gold, float DelayTime)
 	{
-		DOTween.Sequence().AppendInterval(DelayTime).Append(gold.DOAnchorPos(new Vector2(gold.anchoredPosition.x + (float)UnityEngine.Random.Range(-50, 50), gold.anchoredPosition.y + 500f), 1f, false)).AppendCallback(delegate()
+		DOTween.Sequence().AppendInterval(DelayTime).Append(gold.DOAnchorPos(new Vector2(gold.anchoredPosition.x + UnityEngine.Random.Range(-50, 50), gold.anchoredPosition.y + 500f), 1f, false)).AppendCallback(delegate()
 		{
 			gold.SetParent(this.m_CornAndGoldOutPosi, true);
-		}).Append(gold.DOAnchorPos(new Vector2((float)UnityEngine.Random.Range(-200, 200), (float)UnityEngine.Random.Range(-150, -100)), 1.2f, false).SetEase(Ease.InCubic));
+		}).Append(gold.DOAnchorPos(new Vector2(UnityEngine.Random.Range(-200, 200), UnityEngine.Random.Range(-150, -100)), 1.2f, false).SetEase(Ease.InCubic));
 	}
 
 	private void StopAllAnim()
