@@ -199,9 +199,9 @@ public class AdManager : MonoBehaviour
         ByteDanceManager.Init(AppConst.ByteDanceAppID, AppConst.ByteDanceAppName, false);
 
         m_BannerMedSize = AdSize.MediumRectangle;
-        float dpi = Mathf.Min(Screen.width / Screen.dpi, Screen.height / Screen.dpi);
-        int width = (int)(712 / dpi);
-        int height = (int)(592 / dpi);
+        float screenInches = Mathf.Min(Screen.width / Screen.dpi, Screen.height / Screen.dpi);
+        int width = (int)(712 / screenInches);
+        int height = (int)(592 / screenInches);
         ByteDanceManager.LoadBanner(AppConst.ByteDanceMedID, width, height, 0, 0);
 
         ByteDanceManager.LoadRewardVideo(AppConst.ByteDanceRewardVideoID, 1);
