@@ -126,7 +126,7 @@ public class Level26 : LevelBase
             GetAchieve(1); //第二个小成就
             m_IsGameOver = true;
             m_BeCatchedByStorm = false;
-            RectTransform levelRoot = m_CHMain.m_Root.GetComponent<RectTransform>();
+            RectTransform chMainRoot = m_CHMain.m_Root.GetComponent<RectTransform>();
             DOTween.Sequence().AppendCallback(() =>
             {
                 StopAllAnim();
@@ -138,8 +138,8 @@ public class Level26 : LevelBase
                 m_Shadow.GetComponent<Image>().color = Color.clear;
             })
                 .InsertCallback(0.25f, () => { SoundManager.Instance.PlayEffect(SoundName.effect_L11out, 1f); })
-                .Insert(0.25f, levelRoot.DORotate(new Vector3(0, 0, 720), 1f, RotateMode.FastBeyond360))
-                .Insert(0.25f, levelRoot.DOAnchorPosY(1080, 1f).SetEase(Ease.OutQuart))
+                .Insert(0.25f, chMainRoot.DORotate(new Vector3(0, 0, 720), 1f, RotateMode.FastBeyond360))
+                .Insert(0.25f, chMainRoot.DOAnchorPosY(1080, 1f).SetEase(Ease.OutQuart))
                 .OnComplete(() =>
                 {
                     Failed(1);
@@ -660,9 +660,9 @@ public class Level26 : LevelBase
             {
                 continue;
             }
-            float Aey = Random.Range(60f, 80f);
+            float extraDist = Random.Range(60f, 80f);
             float originalDist = Vector2.Distance(batsTran.anchoredPosition, Vector3.zero);
-            float ratio = ((originalDist + Aey) / originalDist) * Random.Range(0.9f, 1.1f);
+            float ratio = ((originalDist + extraDist) / originalDist) * Random.Range(0.9f, 1.1f);
             DOTween.Sequence().AppendInterval(Random.Range(0f, 0.2f)).Append(batsTran.DOAnchorPos(batsTran.anchoredPosition * ratio, 0.7f));
         }
         SoundManager.Instance.StopEffect();
