@@ -91,13 +91,13 @@ public class LevelBase : GameBase
             return;
         }
 
-        var str = parameter.Split('_');
-        if (!m_OperationDic.ContainsKey(str[0]))
+        var parts = parameter.Split('_');
+        if (!m_OperationDic.ContainsKey(parts[0]))
         {
-            m_OperationDic.Add(str[0], true);
+            m_OperationDic.Add(parts[0], true);
         }
 
-        SendMessage(str[0], str.Length >= 2 ? str[1] : null);
+        SendMessage(parts[0], parts.Length >= 2 ? parts[1] : null);
     }
 
     public void GetAchieve(int index)

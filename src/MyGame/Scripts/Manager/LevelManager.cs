@@ -107,8 +107,8 @@ public class LevelManager : MonoBehaviour
         BagPopBase pop;
         if (!m_BagPopDic.TryGetValue(bagPopName, out pop))
         {
-            var bagPop = AssetBundleManager.Instance.LoadAsset<GameObject>(AssetBundleNames.prefabs, bagPopName);
-            GameObject go = Instantiate(bagPop);
+            var bagPopRsc = AssetBundleManager.Instance.LoadAsset<GameObject>(AssetBundleNames.prefabs, bagPopName);
+            GameObject go = Instantiate(bagPopRsc);
             pop = go.GetComponent<BagPopBase>();
             //缓存弹框
             m_BagPopDic.Add(bagPopName, pop);
