@@ -44,16 +44,16 @@ public class Level11 : LevelBase
     private void Update()
     {
         //blood bar
-        int tmp = (int)m_BloodBox.maxValue - ChickenBase.m_ChickenArriveNum;
-        if ((int)m_BloodBox.value != tmp)
+        int bloodLeft = (int)m_BloodBox.maxValue - ChickenBase.m_ChickenArriveNum;
+        if ((int)m_BloodBox.value != bloodLeft)
         {
-            m_BloodBox.value = tmp;
+            m_BloodBox.value = bloodLeft;
         }
         //chicken num
-        int tmpChickenNum = m_ChickenNum - ChickenBase.m_BeHitChickenNum;
-        if (int.Parse(m_CurChickenNumText.text) != tmpChickenNum)
+        int leftChickenNum = m_ChickenNum - ChickenBase.m_BeHitChickenNum;
+        if (int.Parse(m_CurChickenNumText.text) != leftChickenNum)
         {
-            m_CurChickenNumText.text = tmpChickenNum.ToString();
+            m_CurChickenNumText.text = leftChickenNum.ToString();
         }
         //chicken game over 
         if (m_BloodBox.value == 0f && !m_IsChickenGameOver)
@@ -199,31 +199,31 @@ public class Level11 : LevelBase
 
     private void InitChickens()
     {
-        float tmp = 0f;
+        float delay = 0f;
         m_CurChickenNum = m_ChickenNum;
         m_MaxChickenNumText.text = "/" + m_ChickenNum.ToString();
         m_CurChickenNumText.text = m_CurChickenNum.ToString();
         for (int i = 0; i < m_ChickenNum; i++)
         {
             GameObject item = Instantiate(AssetBundleManager.Instance.LoadAsset<GameObject>(AssetBundleNames.prefabs, "Chicken"));
-            RectTransform tmpRect = item.GetComponent<RectTransform>();
+            RectTransform chickenRect = item.GetComponent<RectTransform>();
             ChickenBase chicken = item.GetComponent<ChickenBase>();
 
-            chicken.DelayTime = tmp;
-            tmp += m_ChickenDisplayDelay;
+            chicken.DelayTime = delay;
+            delay += m_ChickenDisplayDelay;
 
             //Random posi
             if (UnityEngine.Random.Range(0, 2) == 0)
             {
-                tmpRect.SetParent(m_ChickenSpownPointL, false);
+                chickenRect.SetParent(m_ChickenSpownPointL, false);
             }
             else
             {
-                tmpRect.localScale = new Vector3(-1f, 1f, 1f);
-                tmpRect.SetParent(m_ChickenSpownPointR, false);
+                chickenRect.localScale = new Vector3(-1f, 1f, 1f);
+                chickenRect.SetParent(m_ChickenSpownPointR, false);
             }
 
-            tmpRect.anchoredPosition = new Vector2(tmpRect.anchoredPosition.x, UnityEngine.Random.Range(-600f, 0f));
+            chickenRect.anchoredPosition = new Vector2(chickenRect.anchoredPosition.x, UnityEngine.Random.Range(-600f, 0f));
 
             item.SetActive(true);
         }
