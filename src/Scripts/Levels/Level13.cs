@@ -169,8 +169,7 @@ public class Level13 : LevelBase
 
     public void SetCaterpillar()
     {
-        var sequence = DOTween.Sequence();
-        sequence.AppendCallback(()=> {
+        DOTween.Sequence().AppendCallback(()=> {
 
             SoundManager.Instance.PlayEffect(SoundName.effect_L13stick);
         }).AppendInterval(0.3f).AppendCallback(() =>
