@@ -19,7 +19,7 @@ public class Level14 : LevelBase
 
     private Image[] m_Characters;
 
-    private Tweener m_ZUncleTrans;
+    private Tweener m_ZUncleMoveAnim;
 
     private Tweener m_SmallZombieAnim;
 
@@ -114,9 +114,9 @@ public class Level14 : LevelBase
         else if (m_WindowBag.IsSelect("L14Bell") && EventTurns == 2)
         {
             m_WindowBag.UseItem();
-            foreach (var ach in m_Characters)
+            foreach (var character in m_Characters)
             {
-                ach.color = Color.clear;
+                character.color = Color.clear;
             }
             m_Characters[6].color = Color.white;
             m_Characters[7].color = Color.white;
@@ -124,7 +124,7 @@ public class Level14 : LevelBase
 
             ZombieJump(80);
             ZUncleMove(80);
-            m_ZUncleTrans.Restart(true, -1);
+            m_ZUncleMoveAnim.Restart(true, -1);
             DOTween.Sequence().AppendCallback(() =>
             {
                 SoundManager.Instance.PlayEffect(SoundName.effect_L10bell);
@@ -244,16 +244,16 @@ public class Level14 : LevelBase
 
     private void ZombieJump(float jumpDistance)
     {
-        RectTransform tempTrans = m_Characters[7].GetComponent<RectTransform>();
-        m_ZombieJump = DOTween.Sequence().Insert(0, tempTrans.DOAnchorPosX(tempTrans.anchoredPosition.x - jumpDistance, 0.5f).SetEase(Ease.Linear)).Insert(0, tempTrans.DOJumpAnchorPos(tempTrans.anchoredPosition, 30, 1, 0.5f).SetEase(Ease.Linear)).SetLoops(-1, LoopType.Incremental);
+        RectTransform zombieTrans = m_Characters[7].GetComponent<RectTransform>();
+        m_ZombieJump = DOTween.Sequence().Insert(0, zombieTrans.DOAnchorPosX(zombieTrans.anchoredPosition.x - jumpDistance, 0.5f).SetEase(Ease.Linear)).Insert(0, zombieTrans.DOJumpAnchorPos(zombieTrans.anchoredPosition, 30, 1, 0.5f).SetEase(Ease.Linear)).SetLoops(-1, LoopType.Incremental);
         m_ZombieJump.Rewind(true);
     }
 
     private void ZUncleMove(float Speed)
     {
-        RectTransform tempTrans = m_Characters[6].GetComponent<RectTransform>();
-        m_ZUncleTrans = tempTrans.DOAnchorPosX(tempTrans.anchoredPosition.x - Speed, 0.5f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Incremental);
-        m_ZUncleTrans.Rewind(true);
+        RectTransform uncleTrans = m_Characters[6].GetComponent<RectTransform>();
+        m_ZUncleMoveAnim = uncleTrans.DOAnchorPosX(uncleTrans.anchoredPosition.x - Speed, 0.5f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Incremental);
+        m_ZUncleMoveAnim.Rewind(true);
     }
 
     private void ZUncleWithZombieShake()
@@ -281,7 +281,7 @@ public class Level14 : LevelBase
     {
         m_ZombieJump.Kill();
         m_ZombieAnim.Kill();
-        m_ZUncleTrans.Kill();
+        m_ZUncleMoveAnim.Kill();
         m_SmallZombieAnim.Kill();
         m_ZUncleWithZombieShakingAnim1.Kill();
         m_ZUncleWithZombieShakingAnim2.Kill();
