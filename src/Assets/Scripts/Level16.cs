@@ -158,7 +158,7 @@ public class Level16 : LevelBase
         if (m_IsActionComplete == false)
             return;
         m_IsActionComplete = false;
-        Vector3 TempTrans = FoodTrans.anchoredPosition;
+        Vector3 foodStartPos = FoodTrans.anchoredPosition;
         bool isOil = false;
         switch (name)
         {
@@ -191,7 +191,7 @@ public class Level16 : LevelBase
                 .AppendCallback(() =>
                 {
                     FoodTrans.localScale = Vector3.zero;
-                    FoodTrans.anchoredPosition = TempTrans;
+                    FoodTrans.anchoredPosition = foodStartPos;
                 })
                 .Append(FoodTrans.DOScale(Vector3.one, 0.2f))
                 .OnComplete(() => {
@@ -200,7 +200,7 @@ public class Level16 : LevelBase
         else
             DOTween.Sequence().Append(FoodTrans.DOAnchorPos(m_FoodToPotUpPosi.anchoredPosition,0.5f))
                 .Append(FoodTrans.DORotate(new Vector3(0, 0, 50f), 0.3f).SetLoops(2, LoopType.Yoyo).SetEase(Ease.Linear))
-                .Append(FoodTrans.DOAnchorPos(TempTrans, 0.5f))
+                .Append(FoodTrans.DOAnchorPos(foodStartPos, 0.5f))
                 .OnComplete(() => {
                     m_IsActionComplete = true;
                 });
