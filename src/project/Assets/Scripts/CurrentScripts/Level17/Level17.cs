@@ -258,9 +258,7 @@ public class Level17 : LevelBase
     {
         m_IsCompleteJump = false;
         
-        Vector2 m_VecToPosi = new Vector2(ToPosi.x, ToPosi.y);
-
-		m_ChMainJumpAnim = m_ChMainStand.DOJumpAnchorPos(m_VecToPosi, m_JumpPower, 1, 0.2f).SetEase(Ease.Linear);
+		m_ChMainJumpAnim = m_ChMainStand.DOJumpAnchorPos(ToPosi, m_JumpPower, 1, 0.2f).SetEase(Ease.Linear);
 
     }
 
@@ -351,28 +349,28 @@ public class Level17 : LevelBase
     /// </summary>
     private bool IsArriveStairEnd(out RectTransform EndTrans)
     {
-        RectTransform m_NowStairsTrans;
+        RectTransform nowStairsTrans;
         if (m_CurChMainStand)
         {
-            m_NowStairsTrans = m_StairTops[m_ChMainIndexOfTop];
+            nowStairsTrans = m_StairTops[m_ChMainIndexOfTop];
         }
         else
         {
-            m_NowStairsTrans = m_StairBottons[m_ChMainIndexOfBotton];
+            nowStairsTrans = m_StairBottons[m_ChMainIndexOfBotton];
         }
-        RectTransform[] trans = m_NowStairsTrans.GetComponentsInChildren<RectTransform>();
-        float m_Distance;
+        RectTransform[] trans = nowStairsTrans.GetComponentsInChildren<RectTransform>();
+        float distance;
 
         if (m_CurChMainStand)
         {
-            m_Distance = Vector2.Distance(m_ChMainStand.anchoredPosition, trans[m_NowStairsTrans.childCount].anchoredPosition + m_NowStairsTrans.anchoredPosition);
+            distance = Vector2.Distance(m_ChMainStand.anchoredPosition, trans[nowStairsTrans.childCount].anchoredPosition + nowStairsTrans.anchoredPosition);
         }
         else
         {
-            m_Distance = Vector2.Distance(m_ChMainStand.anchoredPosition, new Vector2(m_NowStairsTrans.anchoredPosition.x - trans[m_NowStairsTrans.childCount].anchoredPosition.x, m_NowStairsTrans.anchoredPosition.y + trans[m_NowStairsTrans.childCount].anchoredPosition.y));
+            distance = Vector2.Distance(m_ChMainStand.anchoredPosition, new Vector2(nowStairsTrans.anchoredPosition.x - trans[nowStairsTrans.childCount].anchoredPosition.x, nowStairsTrans.anchoredPosition.y + trans[nowStairsTrans.childCount].anchoredPosition.y));
         }
-        EndTrans = trans[m_NowStairsTrans.childCount];
-        if (m_Distance < 1 + m_DistanceUp)
+        EndTrans = trans[nowStairsTrans.childCount];
+        if (distance < 1 + m_DistanceUp)
         {
             return true;
         }
@@ -384,19 +382,19 @@ public class Level17 : LevelBase
     /// </summary>
     private bool CheckWrongStep()
     {
-        Vector2 m_CurStepVector;
+        Vector2 curStepVector;
         if (m_CurChMainStand)
         {
-            m_CurStepVector = m_StairTops[m_ChMainIndexOfTop].anchoredPosition;
+            curStepVector = m_StairTops[m_ChMainIndexOfTop].anchoredPosition;
         }
         else
         {
-            m_CurStepVector = m_StairBottons[m_ChMainIndexOfBotton].anchoredPosition;
+            curStepVector = m_StairBottons[m_ChMainIndexOfBotton].anchoredPosition;
         }
 
         if (m_CurChMainStand && m_ChMainFaceDirc || !m_CurChMainStand && !m_ChMainFaceDirc)
         {
-            if (m_ChMainStand.anchoredPosition.x == m_CurStepVector.x)
+            if (m_ChMainStand.anchoredPosition.x == curStepVector.x)
             {
                 ChMainFall();
                 return true;
@@ -458,22 +456,22 @@ public class Level17 : LevelBase
         }
 
         RectTransform[] trans = Stairs.GetComponentsInChildren<RectTransform>();
-        Vector2 tempVector = trans[Stairs.childCount].anchoredPosition - trans[1].anchoredPosition;
-        tempVector = new Vector2(Mathf.Abs(tempVector.x), Mathf.Abs(tempVector.y));
+        Vector2 stairSpan = trans[Stairs.childCount].anchoredPosition - trans[1].anchoredPosition;
+        stairSpan = new Vector2(Mathf.Abs(stairSpan.x), Mathf.Abs(stairSpan.y));
 
         if (m_ShortDistance == Vector2.zero && type == StairsType.Short)
         {
-            m_ShortDistance = tempVector;
+            m_ShortDistance = stairSpan;
             m_CurMoveDistance = m_ShortDistance;
         }
         else if (m_MiddleDistance == Vector2.zero && type == StairsType.Middle)
         {
-            m_MiddleDistance = tempVector / 2f;
+            m_MiddleDistance = stairSpan / 2f;
             m_CurMoveDistance = m_MiddleDistance;
         }
         else if (m_LongDistance == Vector2.zero && type == StairsType.Long)
         {
-            m_LongDistance = tempVector / 3f;
+            m_LongDistance = stairSpan / 3f;
             m_CurMoveDistance = m_LongDistance;
         }
     }
@@ -506,16 +504,16 @@ public class Level17 : LevelBase
 
         DOTween.Sequence().AppendCallback(() =>
         {
-            float m_XDistance = 0;
+            float xDistance = 0;
             if (m_ChMainStand.parent.GetComponent<RectTransform>().GetHashCode().Equals(m_StairTop.GetHashCode()))
             {
-                m_XDistance = 80f;
+                xDistance = 80f;
             }
             else
             {
-                m_XDistance = -80f;
+                xDistance = -80f;
             }
-            DOTween.Sequence().Append(m_ChMainStand.DOJumpAnchorPos(new Vector2(m_ChMainStand.anchoredPosition.x + m_XDistance, m_ChMainStand.anchoredPosition.y), m_JumpPower, 1, 0.2f))
+            DOTween.Sequence().Append(m_ChMainStand.DOJumpAnchorPos(new Vector2(m_ChMainStand.anchoredPosition.x + xDistance, m_ChMainStand.anchoredPosition.y), m_JumpPower, 1, 0.2f))
             .AppendCallback(() =>
             {
                 m_ChMainPanicHead.color = Color.white;
