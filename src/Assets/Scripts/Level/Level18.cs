@@ -82,17 +82,17 @@ public class Level18 : LevelBase {
 
     public void GetL18Lock()
     {
-        var Imgs = m_Lock.GetComponentsInChildren<Image>();
-        var m_BoxGateImg = m_BoxGate.GetComponent<Image>();
+        var lockImgs = m_Lock.GetComponentsInChildren<Image>();
+        var boxGateImg = m_BoxGate.GetComponent<Image>();
         DOTween.Sequence().AppendCallback(()=> 
         {
-            m_BoxGateImg.color = Color.clear;
+            boxGateImg.color = Color.clear;
         }).Append(m_Lock.DOAnchorPosY(88f, 0.5f).SetEase(Ease.OutBack)).AppendCallback(()=>
         {
-            Imgs[0].raycastTarget = false;
+            lockImgs[0].raycastTarget = false;
 
-            Imgs[1].color = Color.clear;
-            m_BoxGateImg.color = Color.white;
+            lockImgs[1].color = Color.clear;
+            boxGateImg.color = Color.white;
             m_BoxGateAnim.Rewind(true);
             m_BoxGateAnim.Kill();
             m_BoxGate.localRotation = Quaternion.Euler(0, 0, 0);
@@ -173,8 +173,7 @@ public class Level18 : LevelBase {
     //鞏固門縫剛好塞完刷手
     void QieManOut()
     {
-        RectTransform m_QieHandR = m_QieManHide.GetComponent<RectTransform>();
-        m_QieOutAnim = m_QieHandR.DOAnchorPosX(400f, 2f).SetEase(Ease.Linear);//關於鞏固會長出來的速度
+        m_QieOutAnim = m_QieManHide.GetComponent<RectTransform>().DOAnchorPosX(400f, 2f).SetEase(Ease.Linear);//關於鞏固會長出來的速度
     }
 
     //一開始出來時，鞏固身體在門外；看到互動後，身體會整個變色，點擊才移動
@@ -259,11 +258,11 @@ public class Level18 : LevelBase {
                        .Insert(0.4f, m_QieManRunAway.DORotate(new Vector3(0, 0, 720), 1f, RotateMode.FastBeyond360))
                        .Insert(0.4f, m_QieManRunAway.DOAnchorPosY(1050f, 1f).SetEase(Ease.Linear))
                        .OnComplete(()=> {
-                           RectTransform m_PapapaOld = m_Battery.GetComponent<RectTransform>();
-                           m_PapapaOld.anchoredPosition = new Vector2(m_PapapaOld.anchoredPosition.x, 950);
+                           RectTransform papapaOld = m_Battery.GetComponent<RectTransform>();
+                           papapaOld.anchoredPosition = new Vector2(papapaOld.anchoredPosition.x, 950);
                            m_Battery.color = Color.white;
-                           DOTween.Sequence().Insert(0, m_PapapaOld.DORotate(new Vector3(0, 0, 720), 2f, RotateMode.FastBeyond360))
-                               .Insert(0, m_PapapaOld.DOAnchorPosY(-33.5f, 2f).SetEase(Ease.Linear))
+                           DOTween.Sequence().Insert(0, papapaOld.DORotate(new Vector3(0, 0, 720), 2f, RotateMode.FastBeyond360))
+                               .Insert(0, papapaOld.DOAnchorPosY(-33.5f, 2f).SetEase(Ease.Linear))
                                .OnComplete(() => {
                                    m_ChMainForward.color = Color.clear;
                                    m_ChMainForwardLeave.color = Color.white;
