@@ -102,21 +102,21 @@ public class Window_Result : WindowBase
 	private Sequence CreateTxtSequence(string txt)
 	{
 		Sequence sequence = DOTween.Sequence().SetAutoKill(autoKillOnCompletion: false).Pause();
-		RectTransform component = Object.Instantiate(m_TextRoot).GetComponent<RectTransform>();
-		component.SetParent(base.transform, worldPositionStays: false);
+		RectTransform textRoot = Object.Instantiate(m_TextRoot).GetComponent<RectTransform>();
+		textRoot.SetParent(base.transform, worldPositionStays: false);
 		m_SampleText.text = txt;
-		component.sizeDelta = new Vector2(m_SampleText.preferredWidth, m_SampleText.preferredHeight);
-		float num = 0f;
-		float d = AppConst.ResultTweenerTime / (float)txt.Length * 2.5f;
+		textRoot.sizeDelta = new Vector2(m_SampleText.preferredWidth, m_SampleText.preferredHeight);
+		float posX = 0f;
+		float duration = AppConst.ResultTweenerTime / txt.Length * 2.5f;
 		for (int i = 0; i < txt.Length; i++)
 		{
-			Text component2 = Object.Instantiate(m_SampleText).GetComponent<Text>();
-			component2.text = txt[i].ToString();
-			component2.rectTransform.SetParent(component, worldPositionStays: false);
-			component2.rectTransform.sizeDelta = new Vector2(component2.preferredWidth, component2.preferredHeight);
-			component2.rectTransform.anchoredPosition = new Vector2(num, 0f);
-			num += (float)component2.preferredWidth;
-			sequence.Insert((float)i * d * 0.5f, component2.rectTransform.DOAnchorPosY(500f, d).SetEase(Ease.OutBack).From());
+			Text charText = Object.Instantiate(m_SampleText).GetComponent<Text>();
+			charText.text = txt[i].ToString();
+			charText.rectTransform.SetParent(textRoot, worldPositionStays: false);
+			charText.rectTransform.sizeDelta = new Vector2(charText.preferredWidth, charText.preferredHeight);
+			charText.rectTransform.anchoredPosition = new Vector2(posX, 0f);
+			posX += charText.preferredWidth;
+			sequence.Insert(i * duration * 0.5f, charText.rectTransform.DOAnchorPosY(500f, duration).SetEase(Ease.OutBack).From());
 		}
 		return sequence;
 	}
@@ -139,13 +139,13 @@ public class Window_Result : WindowBase
 		m_SuccessGo[type].SetActive(value: true);
 		m_SuccessTweeners[type].Restart();
 		m_SuccessTxtTweener[type].Restart();
-		int num = GameDataManager.GetSerializeData(AppConst.GameGlobalFile, AppConst.KeyLevelNow, string.Empty).ToInt();
-		int num2 = (int)LevelManager.Instance.m_LevelNow.m_LevelName;
-		if (num2 >= num)
+		int levelReached = GameDataManager.GetSerializeData(AppConst.GameGlobalFile, AppConst.KeyLevelNow, string.Empty).ToInt();
+		int levelIndex = (int)LevelManager.Instance.m_LevelNow.m_LevelName;
+		if (levelIndex >= levelReached)
 		{
-			GameDataManager.SetSerializeData(AppConst.GameGlobalFile, AppConst.KeyLevelNow, (num + 1).ToString());
+			GameDataManager.SetSerializeData(AppConst.GameGlobalFile, AppConst.KeyLevelNow, (levelReached + 1).ToString());
 		}
-		if (num2 + 1 >= m_LevelMax)
+		if (levelIndex + 1 >= m_LevelMax)
 		{
 			m_NextGo.SetActive(value: false);
 		}
