@@ -65,36 +65,36 @@ public class UIRoot : MonoBehaviour
     private void SetShrink()
     {
         m_RealScreenSize = new Vector2(Screen.width, Screen.height);
-        float temp = 0;
+        float aspectRatio = 0;
         if (Screen.orientation == ScreenOrientation.LandscapeLeft || Screen.orientation == ScreenOrientation.LandscapeRight)
         {
-            temp = (float)Screen.width / Screen.height;
+            aspectRatio = (float)Screen.width / Screen.height;
         }
         else
         {
-            temp = (float)Screen.height / Screen.width;
+            aspectRatio = (float)Screen.height / Screen.width;
         }
-        if (temp > 1.8f)
+        if (aspectRatio > 1.8f)
         {
             m_UpPos = 75;
         }
 
         CanvasScaler canvasScaler = GetComponent<CanvasScaler>();
-        float height = m_RealScreenSize.y / canvasScaler.referenceResolution.y;
-        float width = m_RealScreenSize.x / canvasScaler.referenceResolution.x;
-        if (height >= width)
+        float heightScale = m_RealScreenSize.y / canvasScaler.referenceResolution.y;
+        float widthScale = m_RealScreenSize.x / canvasScaler.referenceResolution.x;
+        if (heightScale >= widthScale)
         {
             canvasScaler.matchWidthOrHeight = 0;
-            float H = m_RealScreenSize.y / (canvasScaler.referenceResolution.y * width);
-            m_AdScale = width;
+            float H = m_RealScreenSize.y / (canvasScaler.referenceResolution.y * widthScale);
+            m_AdScale = widthScale;
             m_FullScreenScale = new Vector2(1, H);
             m_FullScreenSize = new Vector2(canvasScaler.referenceResolution.x, H * canvasScaler.referenceResolution.y);
         }
         else
         {
             canvasScaler.matchWidthOrHeight = 1;
-            float W = m_RealScreenSize.x / (canvasScaler.referenceResolution.x * height);
-            m_AdScale = height;
+            float W = m_RealScreenSize.x / (canvasScaler.referenceResolution.x * heightScale);
+            m_AdScale = heightScale;
             m_FullScreenScale = new Vector2(W, 1);
             m_FullScreenSize = new Vector2(W * canvasScaler.referenceResolution.x, canvasScaler.referenceResolution.y);
         }
