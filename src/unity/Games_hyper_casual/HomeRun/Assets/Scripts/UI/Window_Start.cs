@@ -445,8 +445,8 @@ public class Window_Start : WindowBase
             m_GroundStartMaxX += rect.sizeDelta.x;
             if (levelBase.m_GroundRoot.childCount > 0)
             {
-                RectTransform rect2 = levelBase.m_GroundRoot.GetChild(0).GetComponent<RectTransform>();
-                m_GroundStartMaxX += rect2.anchoredPosition.x - rect.sizeDelta.x;
+                RectTransform nextRect = levelBase.m_GroundRoot.GetChild(0).GetComponent<RectTransform>();
+                m_GroundStartMaxX += nextRect.anchoredPosition.x - rect.sizeDelta.x;
             }
             else
             {
