@@ -73,7 +73,7 @@ public class Window_Result : WindowBase
 	{
 		base.OnOpen();
 		UIRoot.Instance.m_LoadingBG.raycastTarget = false;
-		LevelManager.Instance.CloseLevel(LevelManager.Instance.m_LevelNow, openMenu: false);
+		LevelManager.Instance.CloseLevel(LevelManager.Instance.m_LevelNow, destroyNow: false);
 		WindowManager.Instance.CloseWindow(WindowName.Window_Start);
 		Time.timeScale = 1f;
 		AdManager.Instance.ShowBannerMed();
@@ -191,7 +191,7 @@ public class Window_Result : WindowBase
 	public void Btn_Back()
 	{
 		SoundManager.Instance.PlayEffect(SoundName.effect_uiclick);
-		LevelManager.Instance.CloseLevel(LevelManager.Instance.m_LevelNow, openMenu: true);
+		LevelManager.Instance.CloseLevel(LevelManager.Instance.m_LevelNow, destroyNow: true);
 		WindowManager.Instance.OpenWindow<Window_Start>(WindowName.Window_Start);
 		OnClose();
 	}

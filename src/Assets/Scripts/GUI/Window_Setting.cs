@@ -61,7 +61,7 @@ public class Window_Setting : WindowBase
 	public void Btn_Other()
 	{
 		SoundManager.Instance.PlayEffect(SoundName.effect_uiclick);
-		LevelManager.Instance.CloseLevel(LevelManager.Instance.m_LevelNow, openMenu: true);
+		LevelManager.Instance.CloseLevel(LevelManager.Instance.m_LevelNow, destroyNow: true);
 		WindowManager.Instance.OpenWindow<Window_Start>(WindowName.Window_Start);
 		OnClose();
 	}

@@ -61,10 +61,10 @@ public class LevelManager : MonoBehaviour
     /// 关闭关卡
     /// </summary>
     /// <param name="level"></param>
-    public void CloseLevel(LevelBase level, bool openMenu)
+    public void CloseLevel(LevelBase level, bool destroyNow)
     {
         level.OnClose();
-        if (openMenu)
+        if (destroyNow)
         {
             //销毁回合弹框
             for (int i = 0; i < level.m_Pops.Length; i++)
