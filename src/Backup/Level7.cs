@@ -171,11 +171,11 @@ public class Level7 : LevelBase
                      .AppendCallback(() => SoundManager.Instance.PlayEffect(SoundName.effect_Allthank))
                      .AppendInterval(1).AppendCallback(() =>
                      {
-                         var tmp = new Vector3(-1, 1, 1);
-                         m_CHMain.m_Root.localScale = tmp;
+                         var flippedScale = new Vector3(-1, 1, 1);
+                         m_CHMain.m_Root.localScale = flippedScale;
                          foreach (var item in m_ChMainBoatState)
                          {
-                             item.GetComponent<RectTransform>().localScale = tmp;
+                             item.GetComponent<RectTransform>().localScale = flippedScale;
 
                          }
                          m_CHMain.GetComponent<RectTransform>().DOAnchorPosX(-800, 3).OnComplete(() =>

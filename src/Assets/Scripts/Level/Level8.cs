@@ -89,21 +89,21 @@ public class Level8 : LevelBase
     }
     void GetL8Helmet()
     {
-        Image[] Imgs = m_Helmet.GetComponentsInChildren<Image>();
-        var m_BoxGateImg = m_BoxGate.GetComponent<Image>();
+        Image[] helmetImgs = m_Helmet.GetComponentsInChildren<Image>();
+        var boxGateImg = m_BoxGate.GetComponent<Image>();
         DOTween.Sequence()
         .AppendCallback(() =>
         {
-            m_BoxGateImg.color = Color.clear;
+            boxGateImg.color = Color.clear;
         })
             .Append(m_Helmet.DOAnchorPosY(88, 0.5f)
             .SetEase(Ease.OutBack))
             .AppendCallback(() =>
             {
                 m_Bag.GetItem("L8Helmet");
-                Imgs[0].raycastTarget = false;
-                Imgs[1].color = Color.clear;
-                m_BoxGateImg.color = Color.white;
+                helmetImgs[0].raycastTarget = false;
+                helmetImgs[1].color = Color.clear;
+                boxGateImg.color = Color.white;
                 m_BoxGateAnim.Rewind(true);
                 m_BoxGateAnim.Kill(false);
                 m_BoxGate.localRotation = Quaternion.Euler(0, 0, 0);
@@ -126,7 +126,7 @@ public class Level8 : LevelBase
         if (!m_IsChWearHelmet && m_Bag.IsSelect("L8ClothPole"))
         {
             m_Bag.UseItem();
-            var m_Dog = m_ChSendFoodImg[8].GetComponent<RectTransform>();
+            var dogTrans = m_ChSendFoodImg[8].GetComponent<RectTransform>();
             GetAchieve(2);
             DOTween.Sequence()
             .AppendCallback(() =>
@@ -170,8 +170,8 @@ public class Level8 : LevelBase
                 m_ChSendFoodImg[8].color = Color.white;
             })
             .AppendInterval(0.1f)
-            .Append(m_Dog.DOShakeAnchorPos(0.5f, 10, 10))
-            .Append(m_Dog.DOAnchorPosX(-400, 0.8f)
+            .Append(dogTrans.DOShakeAnchorPos(0.5f, 10, 10))
+            .Append(dogTrans.DOAnchorPosX(-400, 0.8f)
             .SetEase(Ease.OutQuart))
             .AppendInterval(0.8f)
             .OnComplete(()=>{
