@@ -29,7 +29,7 @@ public class Level4 : LevelBase
     
     private Sequence m_tweenerSun;
 
-    private Tweener m_Tweener;
+    private Tweener m_SweatTweener;
 
     private bool m_IsSetL4DogBowl = false;
     private bool m_IsDogStartEat = false;
@@ -47,9 +47,9 @@ public class Level4 : LevelBase
 
         TonguePrPr();
 
-        m_Tweener = m_Sweat.DOScale(new Vector3(1, 1, 1), 0.5f).SetLoops(-1);
+        m_SweatTweener = m_Sweat.DOScale(new Vector3(1, 1, 1), 0.5f).SetLoops(-1);
 
-        m_Tweener.Pause();
+        m_SweatTweener.Pause();
         
         m_tweenerSun = DOTween.Sequence()
             .Insert(0, m_Suns[1].DOFade(0, 1))
@@ -57,7 +57,7 @@ public class Level4 : LevelBase
             .Insert(1.5f, m_Suns[0].DOFade(1,1)).AppendCallback(() =>
             {
                 SoundManager.Instance.PlayEffect(SoundName.effect_L4liuHan, 1);
-                m_Tweener.Restart();
+                m_SweatTweener.Restart();
             }).AppendInterval(3).AppendCallback(() =>
             {
                 GetAchieve(1);
@@ -70,7 +70,7 @@ public class Level4 : LevelBase
 
     public void SunLaugh()
     {
-        m_Tweener.Rewind();
+        m_SweatTweener.Rewind();
         m_tweenerSun.Rewind();
         DOTween.Sequence().AppendInterval(1).OnComplete(() =>
         {
@@ -116,8 +116,8 @@ public class Level4 : LevelBase
             m_WindowStart.m_StopWheel = m_WindowStart.m_StopMove = true;
             m_CHMain.StopMove();
             m_tweenerSun.Kill(false);
-            m_Tweener.Rewind();
-            m_Tweener.Kill(false);
+            m_SweatTweener.Rewind();
+            m_SweatTweener.Kill(false);
             m_RightDoor.DOAnchorPosX(-70, 0.8f).SetEase(Ease.Linear).OnComplete(() =>
             {
                 if (m_IsDogStartEat)
@@ -192,8 +192,8 @@ public class Level4 : LevelBase
         }
         m_ChMainHead.color = Color.clear;
         m_ChMainBody.color = Color.clear;
-        m_Tweener.Pause();
-        m_Tweener.Rewind();
+        m_SweatTweener.Pause();
+        m_SweatTweener.Rewind();
         DOTween.Sequence().Append(m_BittenImg[0].DOFade(1, 0.05f)).
             Append(m_BittenImg[1].DOFade(1, 0.1f)).
             Append(m_BittenTrans[2].DOAnchorPos(new Vector2(-82.5f, 3.4f), 0.2f)).
