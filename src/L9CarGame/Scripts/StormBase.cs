@@ -6,9 +6,9 @@ public class StormBase : MonoBehaviour
     [HideInInspector]
     public bool m_BeCatched;
 
-    private void OnTriggerEnter2D(Collider2D context)
+    private void OnTriggerEnter2D(Collider2D other)
     {
-        if (context.name.Equals("RotatePoint"))
+        if (other.name.Equals("RotatePoint"))
         {   
             m_BeCatched = true;
         }
