@@ -200,7 +200,7 @@ public class Level2 : LevelBase
         for (int i = 0; i < m_GuguguFly.Length - 1; i++)
         {
             m_GuguguFly[i].gameObject.SetActive(true);
-            var seq = DOTween.Sequence()
+            DOTween.Sequence()
                 .Insert(0f, m_GuguguFly[i].DOAnchorPos(
                     new Vector2(
                         UnityEngine.Random.Range(m_GuguguFly[i].anchoredPosition.x - 1200f,
