@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static TestGame;
 
-// issue 4: the game's timelines run on the DOTween replacement
+// the game's timelines run on the DOTween replacement
 public class TweenTests
 {
 
