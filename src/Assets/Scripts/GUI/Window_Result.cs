@@ -87,13 +87,13 @@ public class Window_Result : WindowBase
 		base.OnClose();
 		for (int i = 0; i < m_FailedGo.Length; i++)
 		{
-			m_FailedGo[i].SetActive(value: false);
+			m_FailedGo[i].SetActive(false);
 			m_FailTweeners[i].Rewind();
 			m_FailTxtTweeners[i].Rewind();
 		}
 		for (int j = 0; j < m_SuccessGo.Length; j++)
 		{
-			m_SuccessGo[j].SetActive(value: false);
+			m_SuccessGo[j].SetActive(false);
 			m_SuccessTweeners[j].Rewind();
 			m_SuccessTxtTweener[j].Rewind();
 		}
@@ -124,9 +124,9 @@ public class Window_Result : WindowBase
 	{
 		SoundManager.Instance.PlayEffect(SoundName.effect_failed);
 		m_BG.color = m_BgColors[1];
-		m_SuccessFailedGo[0].SetActive(value: false);
-		m_SuccessFailedGo[1].SetActive(value: true);
-		m_FailedGo[type].SetActive(value: true);
+		m_SuccessFailedGo[0].SetActive(false);
+		m_SuccessFailedGo[1].SetActive(true);
+		m_FailedGo[type].SetActive(true);
 		m_FailTweeners[type].Restart();
 		m_FailTxtTweeners[type].Restart();
 	}
@@ -134,9 +134,9 @@ public class Window_Result : WindowBase
 	{
 		SoundManager.Instance.PlayEffect(SoundName.effect_success);
 		m_BG.color = m_BgColors[0];
-		m_SuccessFailedGo[0].SetActive(value: true);
-		m_SuccessFailedGo[1].SetActive(value: false);
-		m_SuccessGo[type].SetActive(value: true);
+		m_SuccessFailedGo[0].SetActive(true);
+		m_SuccessFailedGo[1].SetActive(false);
+		m_SuccessGo[type].SetActive(true);
 		m_SuccessTweeners[type].Restart();
 		m_SuccessTxtTweener[type].Restart();
 		int levelReached = GameDataManager.GetSerializeData(AppConst.GameGlobalFile, AppConst.KeyLevelNow, string.Empty).ToInt();
@@ -147,11 +147,11 @@ public class Window_Result : WindowBase
 		}
 		if (levelIndex + 1 >= m_LevelMax)
 		{
-			m_NextGo.SetActive(value: false);
+			m_NextGo.SetActive(false);
 		}
 		else
 		{
-			m_NextGo.SetActive(value: true);
+			m_NextGo.SetActive(true);
 		}
 	}
 	public void ShowSpecialDonTrick()

@@ -36,14 +36,14 @@ public class Window_Setting : WindowBase
 			Time.timeScale = 0f;
 			for (int i = 0; i < m_GameShowGo.Length; i++)
 			{
-				m_GameShowGo[i].SetActive(value: true);
+				m_GameShowGo[i].SetActive(true);
 			}
 		}
 		else
 		{
 			for (int j = 0; j < m_GameShowGo.Length; j++)
 			{
-				m_GameShowGo[j].SetActive(value: false);
+				m_GameShowGo[j].SetActive(false);
 			}
 		}
 	}
@@ -97,10 +97,10 @@ public class Window_Setting : WindowBase
 	public void Btn_Share()
 	{
 		SoundManager.Instance.PlayEffect(SoundName.effect_uiclick);
-		base.gameObject.SetActive(value: false);
+		base.gameObject.SetActive(false);
 		UIRoot.Instance.CaptureShare(delegate
 		{
-			base.gameObject.SetActive(value: true);
+			base.gameObject.SetActive(true);
 			MyUtility.Share(string.Empty, string.Empty);
 		});
 	}
