@@ -51,10 +51,10 @@ public class Level13 : LevelBase
         {
             m_StepNow = 5;//进入结局
             m_IsGameOver = true;
+            StopAllAnim();
             ShowMessage(m_ChMainName + "获得了胜利！", 0);
             GetAchieve(0);
             m_WindowStart.GameFinish();
-            StopAllAnim();
             DOTween.Sequence().AppendInterval(1).AppendCallback(() => {
 
                 m_Dragon.GetComponent<RectTransform>().DOAnchorPosY(-900, 0.6f);
@@ -112,7 +112,7 @@ public class Level13 : LevelBase
                 {
                     SoundManager.Instance.PlayEffect(SoundName.effect_L13strick);
                     m_ChMainBlood += -3;
-                    Shaking(m_Monsters);
+                    Shaking(m_ChMains);
                     ShowMessage(m_MonsterName2 + m_ActionName + " 龙爪！");
                 });
             }

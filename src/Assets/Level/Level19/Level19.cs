@@ -266,6 +266,7 @@ public class Level19 : LevelBase
         m_TargetArrowAnim.Kill();
         m_LightTweener.Kill();
         m_MoveTweener.Kill();
+        m_ChMainPointAnim.Kill();
     }
     private void CarLightAnim()
     {

@@ -232,7 +232,7 @@ public class Level12 : LevelBase {
         m_HandTrans.DOKill(false);
         m_HandTrans.localRotation = Quaternion.Euler(0f, 0f, -10);
         m_HandTrans.DOAnchorPosX(-61.5f, 0.5f).SetEase(Ease.Linear);
-        m_Bubber.DOKill(false);
+        m_Bubber.GetComponent<RectTransform>().DOKill(false);
         m_Bubber.transform.GetChild(0).GetComponent<Image>().color = Color.clear;
         m_Bubber.color = Color.clear;
     }
@@ -289,7 +289,7 @@ public class Level12 : LevelBase {
 
 
     void StopAllAnim() {
-        m_Bubber.DOKill(false);
+        m_Bubber.GetComponent<RectTransform>().DOKill(false);
         m_HandTrans.DOKill(false);
         m_SetStaffAnim.Kill(false);
         m_SetStaffAnim2.Kill(false);

@@ -375,7 +375,7 @@ public class Level15 : LevelBase
     public override void Failed(int type, Action callback = null)
     {
         if (type == 0) StopAllAnim();
-        base.Failed(type);
+        base.Failed(type, callback);
     }
     void AbsoluteCantMove()
     {

@@ -286,6 +286,7 @@ public class Level18 : LevelBase {
                                            {
                                                m_WindowStart.GameFinish();
                                                StopAllAnim();
+                                               m_IsArrivePosi = false;
                                                m_CHMain.StartMove();
                                                m_CHMain.GetComponent<RectTransform>().DOAnchorPosX(1000f, 2f).OnComplete(() => { Success(0); });
                                            });

@@ -133,6 +133,7 @@ public class Level11 : LevelBase
         ChickenBase.m_ChickenArriveNum = 0;
         ChickenBase.m_BeHitChickenNum = 0;
         StopAllAnim();
+        m_StormAnim.Kill();
     }
 
     public override void Init(LevelName levelName)

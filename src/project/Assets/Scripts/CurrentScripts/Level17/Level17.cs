@@ -61,6 +61,8 @@ public class Level17 : LevelBase
     /// </summary>
     public void Update()
     {
+        if (!m_WindowStart.m_GameNow)
+            return;
         StairsGoDown();
         StairsGoHorizontal();
     }

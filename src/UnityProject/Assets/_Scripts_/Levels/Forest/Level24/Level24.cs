@@ -366,7 +366,7 @@ public class Level24 : LevelBase
                       }))
                       .Append(m_Traps.DOShakeAnchorPos(0.5f, 5f, 50, 90f, false, true).SetEase(Ease.Linear))
                       .AppendInterval(1f)
-                      .Append(m_Traps.DOAnchorPosY(m_Traps.anchoredPosition.y + 475, 1f).SetEase(Ease.Linear))
+                      .Append(m_Traps.DOAnchorPosY(m_Traps.anchoredPosition.y, 1f).SetEase(Ease.Linear))
                       .OnComplete(() =>
                       {
                           SoundManager.Instance.PlayEffect(SoundName.effect_L24invincible);
